@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using cymeDex;
-using cymeDex.utilities;
+using utilities;
 
 namespace cymeDex
 {
@@ -142,13 +142,13 @@ namespace cymeDex
             Parameter generalDina2 = v.LookupParameter("generalDina2");
             
             
-            // Only the first floor element in the view is used for the B/B1/B2, appliance and
-            // finish values. Other floors in the view are left unchanged.
-            Element flooringType = ( new FilteredElementCollector(doc, v.Id).OfCategory(BuiltInCategory.OST_Floors)
+            // Only the first title block in the view is used for the B/B1/B2, appliance and
+            // finish values. Other title blocks in the view are left unchanged.
+            Element flooringType = ( new FilteredElementCollector(doc, v.Id).OfCategory(BuiltInCategory.OST_TitleBlocks)
                     .WhereElementIsNotElementType().FirstElement());
 
             // Everything from here to the Commit sits inside this check, including the view
-            // parameters. If the view has no floor, none of those view values are reset either,
+            // parameters. If the view has no title block, none of those view values are reset either,
             // and only the checkboxes change.
             if (flooringType != null)
             {

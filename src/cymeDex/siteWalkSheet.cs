@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.IO;
 using System.Windows.Forms;
-using cymeDex.utilities;
+using utilities;
 
 namespace cymeDex
 {
@@ -43,7 +43,7 @@ namespace cymeDex
 
             // utility methods class
             quariTorUtilitiesS util = new quariTorUtilitiesS();
-            FamilyLoadSettingsS loadOpts = new FamilyLoadSettingsS();
+            FamilyLoadSettings loadOpts = new FamilyLoadSettings();
 
 
             #endregion
