@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -62,20 +63,20 @@ namespace cymeDex.Tests
             timer.Tick += (s, e) =>
             {
                 Forms.Form dialog = Forms.Application.OpenForms.Cast<Forms.Form>().ToArray().FirstOrDefault();
-                if (dialog == null) return;
+                var controls = dialog == null ? new List<Forms.Control>() : All(dialog).ToList();
+                var name = controls.OfType<Forms.ComboBox>().FirstOrDefault(c => c.DropDownStyle == Forms.ComboBoxStyle.DropDown);
+                var button = controls.OfType<Forms.Button>().FirstOrDefault(b => b.Text.Replace("&", "") == (workbook == null ? "Cancel" : "Open"));
+                // The dialog may not be built yet: try again on the next tick.
+                if (name == null || button == null) return;
                 timer.Stop();
-                var controls = All(dialog).ToList();
-                if (workbook != null)
-                {
-                    controls.OfType<Forms.ComboBox>().First(c => c.Items.Count == 0 && c.DropDownStyle != Forms.ComboBoxStyle.DropDownList).Text = workbook;
-                }
-                controls.OfType<Forms.Button>().First(b => b.Text.Replace("&", "") == (workbook == null ? "Cancel" : "Open")).PerformClick();
+                if (workbook != null) name.Text = workbook;
+                button.PerformClick();
             };
             timer.Start();
             return timer;
         }
 
-        static System.Collections.Generic.IEnumerable<Forms.Control> All(Forms.Control parent) =>
+        static IEnumerable<Forms.Control> All(Forms.Control parent) =>
             parent.Controls.Cast<Forms.Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         [Fact]
