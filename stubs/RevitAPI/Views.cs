@@ -19,6 +19,19 @@ namespace Autodesk.Revit.DB
             get => GetId("viewTemplate");
             set { doc.EnsureModifiable(); PutId("viewTemplate", value); }
         }
+
+        /// <summary>Kept in the view's data as "cropMin"/"cropMax".</summary>
+        public BoundingBoxXYZ CropBox
+        {
+            get => new BoundingBoxXYZ { Min = GetXYZ("cropMin"), Max = GetXYZ("cropMax") };
+            set { doc.EnsureModifiable(); PutXYZ("cropMin", value.Min); PutXYZ("cropMax", value.Max); }
+        }
+
+        public bool CropBoxActive
+        {
+            get => Get("cropBoxActive") == "1";
+            set { doc.EnsureModifiable(); Put("cropBoxActive", value ? "1" : "0"); }
+        }
     }
 
     public class ViewSheet : View
@@ -26,7 +39,19 @@ namespace Autodesk.Revit.DB
         public string SheetNumber => Get("sheetNumber") ?? "";
     }
 
-    public class ViewPlan : View { }
+    public class ViewPlan : View
+    {
+        /// <summary>A plan view of the level, named after the level.</summary>
+        public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
+        {
+            if (!(document.GetElement(levelId) is Level level)) throw new Exceptions.ArgumentException("levelId is not a valid level.");
+            ViewPlan plan = document.AddElement(new ViewPlan(), level.Name, BuiltInCategory.OST_Viewers);
+            plan.Put("viewType", ViewType.FloorPlan.ToString());
+            plan.PutId("type", viewFamilyTypeId);
+            plan.PutId("level", levelId);
+            return plan;
+        }
+    }
 
     public class ViewSection : View { }
 
