@@ -21,15 +21,13 @@ namespace Autodesk.Revit.ApplicationServices
         public DefinitionFile OpenSharedParameterFile()
         {
             if (string.IsNullOrEmpty(SharedParametersFilename) || !File.Exists(SharedParametersFilename)) return null;
-            return DefinitionFile.Parse(SharedParametersFilename, File.ReadAllLines(SharedParametersFilename));
+            return DefinitionFile.Parse(File.ReadAllLines(SharedParametersFilename));
         }
 
         public Document OpenDocumentFile(string fileName)
         {
             if (!File.Exists(fileName)) throw new Exceptions.FileNotFoundException("The model file was not found: " + fileName);
-            Document doc = ModelFile.Read(this, File.ReadAllText(fileName));
-            doc.PathName = fileName;
-            return doc;
+            return ModelFile.Read(this, File.ReadAllText(fileName));
         }
 
         /// <summary>
@@ -70,14 +68,12 @@ namespace Autodesk.Revit.DB
 {
     public class DefinitionFile
     {
-        internal DefinitionFile(string filename) { Filename = filename; }
-        public string Filename { get; }
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
 
         /// <summary>Revit's shared parameter file: *GROUP ID NAME and *PARAM GUID NAME DATATYPE DATACATEGORY GROUP ... rows.</summary>
-        internal static DefinitionFile Parse(string filename, string[] lines)
+        internal static DefinitionFile Parse(string[] lines)
         {
-            var file = new DefinitionFile(filename);
+            var file = new DefinitionFile();
             var groupsById = new Dictionary<string, DefinitionGroup>();
             foreach (string line in lines)
             {
@@ -90,7 +86,7 @@ namespace Autodesk.Revit.DB
                 }
                 else if (f[0] == "PARAM" && f.Length >= 6 && groupsById.TryGetValue(f[5], out DefinitionGroup owner))
                 {
-                    owner.Definitions.items.Add(new ExternalDefinition(f[2], new Guid(f[1]), f[3], owner));
+                    owner.Definitions.items.Add(new ExternalDefinition(f[2], new Guid(f[1]), f[3]));
                 }
             }
             return file;
@@ -101,7 +97,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<DefinitionGroup> items = new List<DefinitionGroup>();
         public DefinitionGroup get_Item(string name) => items.FirstOrDefault(g => g.Name == name);
-        public int Size => items.Count;
         public IEnumerator<DefinitionGroup> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -116,8 +111,6 @@ namespace Autodesk.Revit.DB
     public class Definitions : IEnumerable<Definition>
     {
         internal readonly List<Definition> items = new List<Definition>();
-        public Definition get_Item(string name) => items.FirstOrDefault(d => d.Name == name);
-        public int Size => items.Count;
         public IEnumerator<Definition> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -125,13 +118,12 @@ namespace Autodesk.Revit.DB
     public class ExternalDefinition : Definition
     {
         private readonly string name;
-        internal ExternalDefinition(string name, Guid guid, string dataType, DefinitionGroup group)
+        internal ExternalDefinition(string name, Guid guid, string dataType)
         {
-            this.name = name; GUID = guid; DataTypeName = dataType; OwnerGroup = group;
+            this.name = name; GUID = guid; DataTypeName = dataType;
         }
         public override string Name => name;
         public Guid GUID { get; }
-        public DefinitionGroup OwnerGroup { get; }
         internal string DataTypeName { get; }
 
         /// <summary>How a parameter of this data type stores its value.</summary>
@@ -172,10 +164,6 @@ namespace Autodesk.Revit.DB
         private readonly Document doc;
         internal BindingMap(Document doc) { this.doc = doc; }
 
-        public int Size => doc.All.OfType<SharedParameterElement>().Count(p => p.Get("categories") != null);
-
-        public bool Contains(Definition key) => Find(key) != null;
-
         private SharedParameterElement Find(Definition key) =>
             doc.All.OfType<SharedParameterElement>().FirstOrDefault(p => p.Get("categories") != null && p.Name == key.Name);
 
@@ -210,8 +198,5 @@ namespace Autodesk.Revit.DB
 
     public class ParameterElement : Element { }
 
-    public class SharedParameterElement : ParameterElement
-    {
-        public Guid GuidValue => new Guid(Get("guid"));
-    }
+    public class SharedParameterElement : ParameterElement { }
 }

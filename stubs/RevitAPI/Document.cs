@@ -28,8 +28,6 @@ namespace Autodesk.Revit.DB
         public BindingMap ParameterBindings { get; }
         public Creation.Document Create { get; }
         public Creation.FamilyItemFactory FamilyCreate { get; }
-        public string PathName { get; internal set; } = "";
-        public string Title => Data.TryGetValue("title", out string t) ? t : Path.GetFileNameWithoutExtension(PathName);
         public bool IsFamilyDocument => Data.ContainsKey("familyCategory");
         public FamilyManager FamilyManager => IsFamilyDocument ? new FamilyManager(this) : null;
         public ProjectInfo ProjectInformation => All.OfType<ProjectInfo>().FirstOrDefault();
@@ -42,7 +40,6 @@ namespace Autodesk.Revit.DB
 
         internal IEnumerable<Element> All => elements.Values;
         internal void Clear() { elements.Clear(); Data.Clear(); }
-        internal bool Contains(long id) => elements.ContainsKey(id);
 
         public Element GetElement(ElementId id) => id != null && elements.TryGetValue(id.Value, out Element e) ? e : null;
 
@@ -106,26 +103,13 @@ namespace Autodesk.Revit.DB
             return deleted;
         }
 
-        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
-        {
-            var deleted = new List<ElementId>();
-            foreach (ElementId id in elementIds.ToList())
-            {
-                if (Contains(id.Value)) deleted.AddRange(Delete(id));
-            }
-            return deleted;
-        }
-
         public void Regenerate() { }
-
-        public bool SaveAs(string filepath) { SaveAs(filepath, new SaveAsOptions { OverwriteExistingFile = true }); return true; }
 
         public void SaveAs(string filepath, SaveAsOptions options)
         {
             if (File.Exists(filepath) && !options.OverwriteExistingFile)
                 throw new Exceptions.FileArgumentAlreadyExistsException("The file already exists: " + filepath);
             File.WriteAllText(filepath, ModelFile.Write(this));
-            PathName = filepath;
         }
 
         public bool Close(bool saveModified) => true;
@@ -172,7 +156,7 @@ namespace Autodesk.Revit.DB
         public int MaximumBackups { get; set; }
     }
 
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed }
 
     /// <summary>RollBack restores the document exactly as it was at Start.</summary>
     public class Transaction : IDisposable
@@ -182,11 +166,9 @@ namespace Autodesk.Revit.DB
         private TransactionStatus status = TransactionStatus.Uninitialized;
 
         public Transaction(Document document) : this(document, null) { }
-        public Transaction(Document document, string name) { doc = document; Name = name; }
+        public Transaction(Document document, string name) { doc = document; }
 
-        public string Name { get; private set; }
-
-        public TransactionStatus Start(string name) { Name = name; return Start(); }
+        public TransactionStatus Start(string name) => Start();
 
         public TransactionStatus Start()
         {
@@ -214,10 +196,6 @@ namespace Autodesk.Revit.DB
             return status = TransactionStatus.RolledBack;
         }
 
-        public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-
         public void Dispose()
         {
             if (status == TransactionStatus.Started) RollBack();
@@ -244,14 +222,11 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) { query = query.Where(type.IsInstanceOfType); return this; }
         public FilteredElementCollector OfCategory(BuiltInCategory category) { query = query.Where(e => e.BuiltInCategoryValue == category); return this; }
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) { query = query.Where(e => e.Category != null && e.Category.Id == categoryId); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { query = query.Where(e => !(e is ElementType)); return this; }
         public FilteredElementCollector WhereElementIsElementType() { query = query.Where(e => e is ElementType); return this; }
 
         public Element FirstElement() => query.FirstOrDefault();
         public IList<Element> ToElements() => query.ToList();
-        public ICollection<ElementId> ToElementIds() => query.Select(e => e.Id).ToList();
-        public int GetElementCount() => query.Count();
 
         public IEnumerator<Element> GetEnumerator() => query.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

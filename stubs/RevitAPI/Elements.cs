@@ -24,17 +24,11 @@ namespace Autodesk.Revit.DB
     {
         public WallType WallType => doc.GetElement(GetTypeId()) as WallType;
         public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) => throw Unsupported.Geometry("Wall.FindInserts");
-        public double Width => GetDouble("width");
     }
 
     public abstract class CeilingAndFloor : HostObject { }
 
-    public class Floor : CeilingAndFloor
-    {
-        public FloorType FloorType => doc.GetElement(GetTypeId()) as FloorType;
-    }
-
-    public class FloorType : ElementType { }
+    public class Floor : CeilingAndFloor { }
 
     public class Ceiling : CeilingAndFloor
     {
@@ -63,10 +57,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class GraphicsStyle : Element
-    {
-        public Category GraphicsStyleCategory => Category;
-    }
+    public class GraphicsStyle : Element { }
 
     public class TextNote : Element { }
 
@@ -99,8 +90,6 @@ namespace Autodesk.Revit.DB
 
     public abstract class CurveElement : Element
     {
-        public Curve GeometryCurve => Line.Parse(Get("curve"));
-
         public Element LineStyle
         {
             get => doc.GetElement(GetId("lineStyle"));
@@ -113,7 +102,6 @@ namespace Autodesk.Revit.DB
     public class SpatialElement : Element
     {
         public double Area => get_Parameter(BuiltInParameter.ROOM_AREA)?.AsDouble() ?? 0;
-        public string Number => get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? "";
         public Level Level => doc.GetElement(LevelId) as Level;
 
         public override string Name

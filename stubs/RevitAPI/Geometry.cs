@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
 {
     public class XYZ
     {
-        public XYZ() : this(0, 0, 0) { }
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
 
         public static XYZ Zero => new XYZ(0, 0, 0);
@@ -24,16 +23,8 @@ namespace Autodesk.Revit.DB
         public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
         public XYZ Normalize() { double l = GetLength(); return l == 0 ? this : this / l; }
         public double DistanceTo(XYZ source) => (this - source).GetLength();
-        public double DotProduct(XYZ source) => X * source.X + Y * source.Y + Z * source.Z;
-        public XYZ CrossProduct(XYZ source) => new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
-        public XYZ Add(XYZ source) => this + source;
-        public XYZ Subtract(XYZ source) => this - source;
-        public XYZ Multiply(double value) => this * value;
-        public XYZ Negate() => -this;
-        public bool IsZeroLength() => GetLength() < 1e-9;
         public bool IsAlmostEqualTo(XYZ source) => IsAlmostEqualTo(source, 1e-9);
         public bool IsAlmostEqualTo(XYZ source, double tolerance) => DistanceTo(source) <= tolerance;
-        public double AngleTo(XYZ source) => Math.Acos(Math.Max(-1, Math.Min(1, Normalize().DotProduct(source.Normalize()))));
 
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -59,7 +50,6 @@ namespace Autodesk.Revit.DB
     {
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
-        public double ApproximateLength => Length;
         public abstract Curve CreateTransformed(Transform transform);
     }
 
@@ -93,9 +83,7 @@ namespace Autodesk.Revit.DB
     {
         private List<Curve> curves = new List<Curve>();
         public void Append(Curve curve) => curves.Add(curve);
-        public int NumberOfCurves() => curves.Count;
         public void Transform(Transform transform) => curves = curves.Select(c => c.CreateTransformed(transform)).ToList();
-        public double GetExactLength() => curves.Sum(c => c.Length);
         public bool IsCounterclockwise(XYZ normal) => throw Unsupported.Geometry("CurveLoop.IsCounterclockwise");
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -104,13 +92,6 @@ namespace Autodesk.Revit.DB
     public class Transform
     {
         public static Transform Identity => new Transform { Origin = XYZ.Zero, BasisX = XYZ.BasisX, BasisY = XYZ.BasisY, BasisZ = XYZ.BasisZ };
-
-        public static Transform CreateTranslation(XYZ vector)
-        {
-            Transform t = Identity;
-            t.Origin = vector;
-            return t;
-        }
 
         public XYZ Origin { get; set; }
         public XYZ BasisX { get; set; }
@@ -124,7 +105,6 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ OfPoint(XYZ point) => Origin + BasisX * point.X + BasisY * point.Y + BasisZ * point.Z;
-        public XYZ OfVector(XYZ vector) => BasisX * vector.X + BasisY * vector.Y + BasisZ * vector.Z;
     }
 
     public class BoundingBoxXYZ
@@ -132,14 +112,11 @@ namespace Autodesk.Revit.DB
         public XYZ Min { get; set; }
         public XYZ Max { get; set; }
         public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
     }
 
     public class Options
     {
         public bool ComputeReferences { get; set; }
-        public bool IncludeNonVisibleObjects { get; set; }
-        public View View { get; set; }
     }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
@@ -155,7 +132,6 @@ namespace Autodesk.Revit.DB
         private readonly GeometryElement geometry;
         internal GeometryInstance(GeometryElement geometry) { this.geometry = geometry; }
         public GeometryElement GetInstanceGeometry() => geometry;
-        public GeometryElement GetSymbolGeometry() => geometry;
     }
 
     public abstract class Face : GeometryObject
@@ -172,8 +148,7 @@ namespace Autodesk.Revit.DB
     public class PlanarFace : Face
     {
         private readonly double area;
-        internal PlanarFace(XYZ origin, XYZ normal, double area) { Origin = origin; FaceNormal = normal; this.area = area; }
-        public XYZ Origin { get; }
+        internal PlanarFace(XYZ normal, double area) { FaceNormal = normal; this.area = area; }
         public XYZ FaceNormal { get; }
         public override double Area => area;
     }
@@ -182,8 +157,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Face> faces;
         internal FaceArray(List<Face> faces) { this.faces = faces; }
-        public int Size => faces.Count;
-        public Face get_Item(int index) => faces[index];
         public IEnumerator<Face> GetEnumerator() => faces.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -211,15 +184,14 @@ namespace Autodesk.Revit.DB
         {
             get
             {
-                XYZ c = ComputeCentroid();
                 return new FaceArray(new List<Face>
                 {
-                    new PlanarFace(new XYZ(max.X, c.Y, c.Z), XYZ.BasisX, DY * DZ),
-                    new PlanarFace(new XYZ(min.X, c.Y, c.Z), -XYZ.BasisX, DY * DZ),
-                    new PlanarFace(new XYZ(c.X, max.Y, c.Z), XYZ.BasisY, DX * DZ),
-                    new PlanarFace(new XYZ(c.X, min.Y, c.Z), -XYZ.BasisY, DX * DZ),
-                    new PlanarFace(new XYZ(c.X, c.Y, max.Z), XYZ.BasisZ, DX * DY),
-                    new PlanarFace(new XYZ(c.X, c.Y, min.Z), -XYZ.BasisZ, DX * DY),
+                    new PlanarFace(XYZ.BasisX, DY * DZ),
+                    new PlanarFace(-XYZ.BasisX, DY * DZ),
+                    new PlanarFace(XYZ.BasisY, DX * DZ),
+                    new PlanarFace(-XYZ.BasisY, DX * DZ),
+                    new PlanarFace(XYZ.BasisZ, DX * DY),
+                    new PlanarFace(-XYZ.BasisZ, DX * DY),
                 });
             }
         }
@@ -232,7 +204,6 @@ namespace Autodesk.Revit.DB
         private readonly Element owner;
         internal LocationPoint(Element owner) { this.owner = owner; }
         public XYZ Point => owner.GetXYZ("point");
-        public double Rotation => owner.GetDouble("rotation");
     }
 
     public class LocationCurve : Location
@@ -245,13 +216,10 @@ namespace Autodesk.Revit.DB
 
     public class Color
     {
-        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
+        public Color(byte red, byte green, byte blue) { }
     }
 
-    public enum GraphicsStyleType { Projection, Cut }
+    public enum GraphicsStyleType { Projection }
 
     /// <summary>A type id; the stand-in's spec ids also say how a parameter of that spec stores its value.</summary>
     public class ForgeTypeId
@@ -266,42 +234,24 @@ namespace Autodesk.Revit.DB
     public static class GroupTypeId
     {
         public static ForgeTypeId Graphics => new ForgeTypeId("autodesk.parameter.group:graphics");
-        public static ForgeTypeId Data => new ForgeTypeId("autodesk.parameter.group:data");
     }
 
     public static class SpecTypeId
     {
-        public static ForgeTypeId Length => new ForgeTypeId("autodesk.spec.aec:length");
-        public static ForgeTypeId Area => new ForgeTypeId("autodesk.spec.aec:area");
-        public static ForgeTypeId Number => new ForgeTypeId("autodesk.spec.aec:number");
-
         public static class Boolean
         {
             public static ForgeTypeId YesNo => new ForgeTypeId("autodesk.spec:spec.bool", StorageType.Integer);
         }
 
-        public static class String
-        {
-            public static ForgeTypeId Text => new ForgeTypeId("autodesk.spec:spec.string", StorageType.String);
-        }
-
-        public static class Int
-        {
-            public static ForgeTypeId Integer => new ForgeTypeId("autodesk.spec:spec.int", StorageType.Integer);
-        }
-
+        /// <summary>Empty: the add-in imports it with using static.</summary>
         public static class Reference
         {
-            public static ForgeTypeId Material => new ForgeTypeId("autodesk.spec:spec.reference.material", StorageType.ElementId);
         }
     }
 
     public static class UnitTypeId
     {
-        public static ForgeTypeId Feet => new ForgeTypeId("autodesk.unit.unit:feet");
         public static ForgeTypeId Inches => new ForgeTypeId("autodesk.unit.unit:inches");
-        public static ForgeTypeId Millimeters => new ForgeTypeId("autodesk.unit.unit:millimeters");
-        public static ForgeTypeId Meters => new ForgeTypeId("autodesk.unit.unit:meters");
     }
 
     public static class UnitUtils
@@ -310,15 +260,11 @@ namespace Autodesk.Revit.DB
         {
             switch (unit.TypeId)
             {
-                case "autodesk.unit.unit:feet": return 1;
                 case "autodesk.unit.unit:inches": return 1.0 / 12;
-                case "autodesk.unit.unit:millimeters": return 1.0 / 304.8;
-                case "autodesk.unit.unit:meters": return 1000.0 / 304.8;
                 default: throw new Exceptions.ArgumentException("Unknown unit " + unit.TypeId);
             }
         }
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value * FeetPer(unitTypeId);
-        public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => value / FeetPer(unitTypeId);
     }
 }

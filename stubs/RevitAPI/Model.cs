@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { Integer, Double, String, ElementId }
 
     /// <summary>The category numbers follow Revit where they are known; names are Revit's display names.</summary>
     public enum BuiltInCategory
@@ -40,7 +40,6 @@ namespace Autodesk.Revit.DB
         OST_Walls = -2000011,
         OST_Doors = -2000023,
         OST_Floors = -2000032,
-        OST_Ceilings = -2000038,
         OST_Furniture = -2000080,
         OST_GenericAnnotation = -2000150,
         OST_GenericModel = -2000151,
@@ -65,7 +64,6 @@ namespace Autodesk.Revit.DB
         OST_ProjectInformation = -2003101,
         OST_DataDevices = -2008083,
         OST_Materials = -2000700,
-        OST_Openings = -2000999,
     }
 
     public enum BuiltInParameter
@@ -79,8 +77,6 @@ namespace Autodesk.Revit.DB
         CEILING_HEIGHTABOVELEVEL_PARAM = -1001005,
         DATUM_ELEVATION_PARAM = -1001006,
         WALL_BASE_CONSTRAINT = -1001007,
-        VIEW_NAME = -1001008,
-        ELEM_FAMILY_PARAM = -1001009,
     }
 
     internal static class CategoryNames
@@ -92,7 +88,6 @@ namespace Autodesk.Revit.DB
                 case BuiltInCategory.OST_Walls: return "Walls";
                 case BuiltInCategory.OST_Doors: return "Doors";
                 case BuiltInCategory.OST_Floors: return "Floors";
-                case BuiltInCategory.OST_Ceilings: return "Ceilings";
                 case BuiltInCategory.OST_Furniture: return "Furniture";
                 case BuiltInCategory.OST_GenericAnnotation: return "Generic Annotations";
                 case BuiltInCategory.OST_GenericModel: return "Generic Models";
@@ -117,7 +112,6 @@ namespace Autodesk.Revit.DB
                 case BuiltInCategory.OST_ProjectInformation: return "Project Information";
                 case BuiltInCategory.OST_DataDevices: return "Data Devices";
                 case BuiltInCategory.OST_Materials: return "Materials";
-                case BuiltInCategory.OST_Openings: return "Shaft Openings";
                 default: return c.ToString();
             }
         }
@@ -136,9 +130,8 @@ namespace Autodesk.Revit.DB
         public Category Parent { get; }
         public ElementId Id => Parent == null ? new ElementId(BuiltInCategory) : new ElementId(-3000000L - Math.Abs(Name.GetHashCode() % 100000));
         public Color LineColor { get; set; }
-        internal int LineWeight { get; private set; }
 
-        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) { LineWeight = lineWeight; }
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) { }
 
         /// <summary>The category's own graphics style, created in the document the first time it is asked for.</summary>
         public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
@@ -201,8 +194,6 @@ namespace Autodesk.Revit.DB
             items.Add(category);
             return true;
         }
-        public bool Contains(Category category) => items.Contains(category);
-        public int Size => items.Count;
         public IEnumerator<Category> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -210,8 +201,6 @@ namespace Autodesk.Revit.DB
     public class ElementSet : IEnumerable<Element>
     {
         private readonly List<Element> items = new List<Element>();
-        public bool Insert(Element element) { if (items.Contains(element)) return false; items.Add(element); return true; }
-        public int Size => items.Count;
         public IEnumerator<Element> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -231,8 +220,6 @@ namespace Autodesk.Revit.DB
         internal Element() { }
 
         public ElementId Id => new ElementId(id);
-        public Document Document => doc;
-        public bool IsValidObject => doc != null && doc.Contains(id);
 
         internal string Get(string key) => Data.TryGetValue(key, out string v) ? v : null;
         internal void Put(string key, string value)
@@ -323,8 +310,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Parameter> items;
         internal ParameterSet(List<Parameter> items) { this.items = items.ToList(); }
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator<Parameter> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -332,8 +317,6 @@ namespace Autodesk.Revit.DB
     public abstract class Definition
     {
         public abstract string Name { get; }
-        public ForgeTypeId GetDataType() => DataType;
-        internal ForgeTypeId DataType { get; set; }
     }
 
     public class InternalDefinition : Definition
@@ -360,8 +343,6 @@ namespace Autodesk.Revit.DB
         public Definition Definition => new InternalDefinition(name);
         public StorageType StorageType { get; }
         public Element Element => owner;
-        public bool IsShared => DefinitionId > 0;
-        public bool IsReadOnly => false;
         public bool HasValue => !string.IsNullOrEmpty(RawValue);
 
         /// <summary>A shared parameter's id is its ParameterElement; a built-in one's is its enum value.</summary>
@@ -376,7 +357,6 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) => Store(StorageType.Integer, value.ToString(CultureInfo.InvariantCulture));
         public bool Set(double value) => Store(StorageType.Double, value.ToString("R", CultureInfo.InvariantCulture));
         public bool Set(string value) => Store(StorageType.String, value ?? "");
-        public bool Set(ElementId value) => Store(StorageType.ElementId, value.ToString());
 
         /// <summary>A value of the wrong storage type is refused and changes nothing, as in Revit.</summary>
         private bool Store(StorageType type, string value)

@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
         public static ElementId Create(Document document, string name) => document.AddElement(new Material(), name, BuiltInCategory.OST_Materials).Id;
     }
 
+    /// <summary>Named by a using alias in the add-in.</summary>
     public class Group : Element { }
 
     public class SpatialElementBoundaryOptions
@@ -34,15 +35,14 @@ namespace Autodesk.Revit.DB
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }
     }
 
-    public enum SpatialElementBoundaryLocation { Finish, Center, CoreBoundary, CoreCenter }
+    public enum SpatialElementBoundaryLocation { Finish }
 
-    public enum SubfaceType { Top, Bottom, Side }
+    public enum SubfaceType { Side }
 
     public class SpatialElementBoundarySubface
     {
         internal SpatialElementBoundarySubface() { }
         public SubfaceType SubfaceType => throw Unsupported.Geometry("SpatialElementBoundarySubface");
-        public Face GetSubface() => throw Unsupported.Geometry("SpatialElementBoundarySubface.GetSubface");
         public Face GetBoundingElementFace() => throw Unsupported.Geometry("SpatialElementBoundarySubface.GetBoundingElementFace");
         public LinkElementId SpatialBoundaryElement => throw Unsupported.Geometry("SpatialElementBoundarySubface.SpatialBoundaryElement");
     }
@@ -62,7 +62,6 @@ namespace Autodesk.Revit.DB
 
     public class SpatialElementGeometryCalculator
     {
-        public SpatialElementGeometryCalculator(Document document) { }
         public SpatialElementGeometryCalculator(Document document, SpatialElementBoundaryOptions options) { }
         public SpatialElementGeometryResults CalculateSpatialElementGeometry(SpatialElement spatialElement) => throw Unsupported.Geometry("SpatialElementGeometryCalculator");
     }
@@ -90,13 +89,12 @@ namespace Autodesk.Revit.DB
         public static void MirrorElement(Document document, ElementId elementToMirror, Plane plane) => throw Unsupported.Geometry("ElementTransformUtils.MirrorElement");
     }
 
-    public enum JoinType { Abut, Miter, SquareOff }
+    public enum JoinType { Abut, Miter }
 
     public class IntersectionResult
     {
         internal IntersectionResult() { }
         public XYZ XYZPoint => throw Unsupported.Geometry("IntersectionResult.XYZPoint");
-        public double Distance => throw Unsupported.Geometry("IntersectionResult.Distance");
     }
 
     public class Edge : GeometryObject
@@ -167,7 +165,7 @@ namespace Autodesk.Revit.DB.Visual
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { NonStructural }
 }
 
 namespace Autodesk.Revit.DB.IFC
@@ -200,9 +198,9 @@ namespace Autodesk.Revit.DB
         public TessellatedFace(IList<XYZ> loopVertices, ElementId materialId) { }
     }
 
-    public enum TessellatedShapeBuilderTarget { AnyGeometry, Solid, Mesh }
+    public enum TessellatedShapeBuilderTarget { AnyGeometry }
 
-    public enum TessellatedShapeBuilderFallback { Abort, Mesh, Salvage }
+    public enum TessellatedShapeBuilderFallback { Mesh }
 
     public class TessellatedShapeBuilderResult
     {

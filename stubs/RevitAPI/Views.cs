@@ -7,12 +7,11 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, DrawingSheet, Section, Detail }
+    public enum ViewType { Undefined, FloorPlan, Elevation, Schedule, DrawingSheet, Section }
 
     public class View : Element
     {
         public ViewType ViewType => Get("viewType") == null ? ViewType.Undefined : (ViewType)Enum.Parse(typeof(ViewType), Get("viewType"));
-        public bool IsTemplate => Get("template") == "1";
 
         public ElementId ViewTemplateId
         {
@@ -34,10 +33,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ViewSheet : View
-    {
-        public string SheetNumber => Get("sheetNumber") ?? "";
-    }
+    public class ViewSheet : View { }
 
     public class ViewPlan : View
     {
@@ -60,7 +56,6 @@ namespace Autodesk.Revit.DB
     public class Viewport : Element
     {
         public ElementId ViewId => GetId("view");
-        public ElementId SheetId => OwnerViewId;
     }
 
     public class ScheduleSheetInstance : Element
@@ -69,7 +64,7 @@ namespace Autodesk.Revit.DB
         public XYZ Point => GetXYZ("point");
     }
 
-    public enum SectionType { None, Header, Body, Summary, Footer }
+    public enum SectionType { Body }
 
     /// <summary>
     /// A schedule of one category. Its fields are kept in its data as "field:n" entries (name,
@@ -141,7 +136,6 @@ namespace Autodesk.Revit.DB
         internal SchedulableField(ElementId parameterId, string name) { ParameterId = parameterId; Name = name; }
         public ElementId ParameterId { get; }
         internal string Name { get; }
-        public string GetName(Document doc) => Name;
     }
 
     public class ScheduleField
@@ -158,7 +152,6 @@ namespace Autodesk.Revit.DB
         public ElementId ParameterId { get; }
         public double SheetColumnWidth { get; }
         public string GetName() => name;
-        public string ColumnHeading => name;
 
         /// <summary>A room's area reads "Not Placed" for a room that has no location.</summary>
         internal string TextFor(Element e)
@@ -222,7 +215,6 @@ namespace Autodesk.Revit.DB
 
     public class Reference
     {
-        public Reference(Element element) { ElementId = element.Id; }
         internal Reference(ElementId id) { ElementId = id; }
         public ElementId ElementId { get; }
     }
@@ -232,8 +224,6 @@ namespace Autodesk.Revit.DB
         private readonly List<Reference> items = new List<Reference>();
         public void Append(Reference reference) => items.Add(reference);
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public Reference get_Item(int index) => items[index];
         public IEnumerator<Reference> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -256,7 +246,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<DimensionSegment> items;
         internal DimensionSegmentArray(List<DimensionSegment> items) { this.items = items; }
-        public int Size => items.Count;
         public IEnumerator<DimensionSegment> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

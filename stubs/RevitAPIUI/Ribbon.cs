@@ -1,5 +1,5 @@
 // Revit API stand-in (not Autodesk's code): the ribbon classes the add-in's OnStartup uses. They
-// compile and keep what they are given; there is no ribbon to show here.
+// compile and keep their tabs and panels; there is no ribbon to show here.
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
@@ -30,73 +30,51 @@ namespace Autodesk.Revit.UI
     {
         internal RibbonPanel(string name) { Name = name; }
         public string Name { get; }
-        internal List<RibbonItem> Items { get; } = new List<RibbonItem>();
 
-        public RibbonItem AddItem(RibbonItemData itemData)
-        {
-            RibbonItem item = itemData is SplitButtonData ? new SplitButton(itemData.Name) : (RibbonItem)new PushButton((PushButtonData)itemData);
-            Items.Add(item);
-            return item;
-        }
+        public RibbonItem AddItem(RibbonItemData itemData) => itemData is SplitButtonData ? new SplitButton() : (RibbonItem)new PushButton();
     }
 
     public abstract class RibbonItemData
     {
-        internal RibbonItemData(string name) { Name = name; }
-        public string Name { get; }
+        internal RibbonItemData() { }
         public string ToolTip { get; set; }
     }
 
     public abstract class ButtonData : RibbonItemData
     {
-        internal ButtonData(string name, string text) : base(name) { Text = text; }
-        public string Text { get; }
+        internal ButtonData() { }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }
     }
 
     public class PushButtonData : ButtonData
     {
-        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text)
-        {
-            AssemblyName = assemblyName; ClassName = className;
-        }
-        public string AssemblyName { get; }
-        public string ClassName { get; }
+        public PushButtonData(string name, string text, string assemblyName, string className) { }
         public string AvailabilityClassName { get; set; }
     }
 
     public class SplitButtonData : ButtonData
     {
-        public SplitButtonData(string name, string text) : base(name, text) { }
+        public SplitButtonData(string name, string text) { }
     }
 
     public abstract class RibbonItem
     {
-        internal RibbonItem(string name) { Name = name; }
-        public string Name { get; }
+        internal RibbonItem() { }
         public string ToolTip { get; set; }
     }
 
     public class PushButton : RibbonItem
     {
-        internal PushButton(PushButtonData data) : base(data.Name) { Data = data; }
-        internal PushButtonData Data { get; }
+        internal PushButton() { }
         public ImageSource Image { get; set; }
         public ImageSource LargeImage { get; set; }
     }
 
     public class SplitButton : RibbonItem
     {
-        internal SplitButton(string name) : base(name) { }
-        internal List<PushButton> Buttons { get; } = new List<PushButton>();
+        internal SplitButton() { }
 
-        public PushButton AddPushButton(PushButtonData buttonData)
-        {
-            var button = new PushButton(buttonData);
-            Buttons.Add(button);
-            return button;
-        }
+        public PushButton AddPushButton(PushButtonData buttonData) => new PushButton();
     }
 }
-

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.UI
 {
     public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
 
-    public enum TaskDialogResult { None, Ok, Cancel, Yes, No, Close }
+    public enum TaskDialogResult { Close }
 
     public interface IExternalCommand
     {
@@ -33,8 +33,7 @@ namespace Autodesk.Revit.UI
 
     public class UIApplication
     {
-        public UIApplication(ApplicationServices.Application application) { Application = application; }
-        public ApplicationServices.Application Application { get; }
+        public UIApplication(ApplicationServices.Application application) { }
         public UIDocument ActiveUIDocument { get; set; }
     }
 

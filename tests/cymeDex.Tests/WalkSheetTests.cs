@@ -60,15 +60,17 @@ namespace cymeDex.Tests
         static Forms.Timer AnswerFileDialog(string workbook)
         {
             var timer = new Forms.Timer { Interval = 300 };
+            int ticks = 0;
             timer.Tick += (s, e) =>
             {
                 Forms.Form dialog = Forms.Application.OpenForms.Cast<Forms.Form>().ToArray().FirstOrDefault();
                 var controls = dialog == null ? new List<Forms.Control>() : All(dialog).ToList();
                 var name = controls.OfType<Forms.ComboBox>().FirstOrDefault(c => c.DropDownStyle == Forms.ComboBoxStyle.DropDown);
                 var button = controls.OfType<Forms.Button>().FirstOrDefault(b => b.Text.Replace("&", "") == (workbook == null ? "Cancel" : "Open"));
-                // The dialog may not be built yet: try again on the next tick.
-                if (name == null || button == null) return;
+                // The dialog may not be built yet: try again on the next tick, for half a minute.
+                if ((name == null || button == null) && ++ticks < 100) return;
                 timer.Stop();
+                if (name == null || button == null) { dialog?.Close(); return; }
                 if (workbook != null) name.Text = workbook;
                 button.PerformClick();
             };
