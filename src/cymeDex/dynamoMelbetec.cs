@@ -260,11 +260,11 @@ namespace cymeDex
                 .OfClass(typeof(SpatialElement))
                 .WhereElementIsNotElementType()
                 .Cast<SpatialElement>()
-                .Where(x => x.Category.Name == "Rooms" && x.Location != null)
+                .Where(x => x.Category.Name == "Rooms" && x.Location != null && x.Area != 0)
                 .ToList();
 
-            // spatialElements holds only placed rooms, matched by the category name 'Rooms' as
-            // Revit reports it. Every later pass reuses it.
+            // spatialElements holds only placed, enclosed rooms (area not zero), matched by the
+            // category name 'Rooms' as Revit reports it. Every later pass reuses it.
             if (spatialElements.Any())
             {
                 // Iterate over each spatial element
@@ -332,11 +332,11 @@ namespace cymeDex
                         SpatialElementGeometryResults geometryResults2 = spatialElementCalculator.CalculateSpatialElementGeometry(room);
                         Solid roomSolid2 = geometryResults2.GetGeometry();
 
-                        // Handled faces are remembered by exact area only, and only for the
-                        // current room. A later face of this room with the same area as one
-                        // already handled is skipped, even on another wall. Example: two 10 ft by
-                        // 8 ft walls both give 80 sq ft, and only the first one met is measured.
-                        List<double> listOfAcceptedAreas = new List<double>();
+                        // Handled faces are remembered by wall and exact area, and only for the
+                        // current room, so a wall face met again through another subface is
+                        // measured once. A face of another wall with the same area is still
+                        // measured.
+                        List<Tuple<ElementId, double>> listOfAcceptedAreas = new List<Tuple<ElementId, double>>();
                         foreach (Face face in roomSolid2.Faces)
                         {
                             IList<SpatialElementBoundarySubface> subfaceList = geometryResults2.GetBoundaryFaceInfo(face);
@@ -358,7 +358,7 @@ namespace cymeDex
                                         if (wallFace is PlanarFace)
                                         {
                                             var wallface = wallFace as PlanarFace;
-                                            if (!listOfAcceptedAreas.Contains(wallFace.Area))
+                                            if (!listOfAcceptedAreas.Contains(new Tuple<ElementId, double>(wall.Id, wallFace.Area)))
                                             {
                                                 // FindInserts arguments: rectangular openings yes,
                                                 // shadows no, embedded walls yes, shared embedded
@@ -390,6 +390,12 @@ namespace cymeDex
                                                                 curveLoopTemp = quariTorUtilities.getCurveLoopFromOpennings(openning);
                                                                 vt = wallface.FaceNormal;
                                                             }
+                                                        }
+                                                        // An insert without a cutout loop, such as an embedded
+                                                        // wall, is skipped.
+                                                        if (curveLoopTemp == null)
+                                                        {
+                                                            continue;
                                                         }
                                                         
                                                         // Each cutout loop is extruded 1 ft (tolerance × 10)
@@ -437,7 +443,7 @@ namespace cymeDex
                                                     // room total.
                                                     results2.Add(new Tuple<string, string>(roomNumber, wall.Id.ToString()));
                                                     mensaje = true;
-                                                    listOfAcceptedAreas.Add(wallFace.Area);
+                                                    listOfAcceptedAreas.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
                                                     continue;
                                                 }
                                                 try
@@ -452,7 +458,7 @@ namespace cymeDex
                                                 {
                                                     results2.Add(new Tuple<string, string>(roomNumber, wall.Id.ToString()));
                                                     mensaje = true;
-                                                    listOfAcceptedAreas.Add(wallFace.Area);
+                                                    listOfAcceptedAreas.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
                                                     continue;
                                                 }
                                                 if (fullopeningsForWall != null) 
@@ -596,7 +602,7 @@ namespace cymeDex
                                                     {
                                                         foreach (var item in bathTubsGarden)
                                                         {
-                                                            if (item.Room.Name.ToLower().Contains("bath"))
+                                                            if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                             {
                                                                 var bathtub = quariTorUtilities.getSolidFromElement(item);
                                                                 if (bathtub != null)
@@ -641,7 +647,7 @@ namespace cymeDex
                                                     {
                                                         foreach (var item in bathShowerSolids)
                                                         {
-                                                            if (item.Room.Name.ToLower().Contains("bath"))
+                                                            if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                             {
                                                                 var shower = quariTorUtilities.getSolidFromElement(item);
                                                                 if (shower == null)
@@ -690,7 +696,7 @@ namespace cymeDex
                                                     {
                                                         foreach (var item in bathSurroundSolids)
                                                         {
-                                                            if (item.Room.Name.ToLower().Contains("bath"))
+                                                            if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                             {
                                                                 var surround = quariTorUtilities.getSolidFromElement(item);
                                                                 if (surround == null)
@@ -867,7 +873,7 @@ namespace cymeDex
                                                                         // this wall face is still measured.
                                                                         results3.Add(new Tuple<string, string>(roomNumber, casework.Id.ToString()));
                                                                         mensaje = true;
-                                                                        listOfAcceptedAreas.Add(wallFace.Area);
+                                                                        listOfAcceptedAreas.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
                                                                         continue;
                                                                     }
                                                                     // The faces kept here have a normal opposite the
@@ -1045,7 +1051,7 @@ namespace cymeDex
                                                                         // after the catch.
                                                                         results4.Add(new Tuple<string, string>(roomNumber, wall.Id.ToString()));
                                                                         mensaje = true;
-                                                                        listOfAcceptedAreas.Add(wallFace.Area);
+                                                                        listOfAcceptedAreas.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
                                                                     }
                                                                 }
                                                             }
@@ -1056,7 +1062,7 @@ namespace cymeDex
 
                                                 // The face is marked as handled only after all its
                                                 // pieces are processed.
-                                                listOfAcceptedAreas.Add(wallFace.Area);
+                                                listOfAcceptedAreas.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
 
                                             }
 
@@ -1222,7 +1228,7 @@ namespace cymeDex
 
                                     }
                                     tempTubCent = tempTubCent.OrderBy(x => x.Item1).ToList();
-                                    var closestBathroom = tempTubCent[0].Item2;
+                                    var closestBathroom = tempTubCent.FirstOrDefault()?.Item2;
                                     if (baseBoardParam3 != null && baseBoardParam != null)
                                     {
                                         baseBoardParam.Set( baseBoardParam3.AsString());
@@ -1329,7 +1335,7 @@ namespace cymeDex
                 }
                 var centroid = roomSolid.ComputeCentroid();
                 var baseBoardParam = item.LookupParameter("Countertop Room Name");
-                // Every placed room is tested against each countertop, and a later room that also
+                // Every enclosed room is tested against each countertop, and a later room that also
                 // passes overwrites an earlier one.
                 foreach (var realRoom in spatialElements)
                 {
@@ -1419,8 +1425,8 @@ namespace cymeDex
                         }
 
                         // Same per-room rule as in the wall finish pass: faces are told apart by
-                        // exact area.
-                        List<double> listOfAcceptedAreas2 = new List<double>();
+                        // wall and exact area.
+                        List<Tuple<ElementId, double>> listOfAcceptedAreas2 = new List<Tuple<ElementId, double>>();
 
                         foreach (Face face in roomSolid.Faces)
                         {
@@ -1452,7 +1458,7 @@ namespace cymeDex
                                         if (wallFace is PlanarFace)
                                         {
                                             var wallface = wallFace as PlanarFace;
-                                            if (!listOfAcceptedAreas2.Contains(wallFace.Area))
+                                            if (!listOfAcceptedAreas2.Contains(new Tuple<ElementId, double>(wall.Id, wallFace.Area)))
                                                 {
                                                     var inserts = wall.FindInserts(true, false, true, true);
                                                     Solid fullopeningsForWall = null;
@@ -1477,6 +1483,12 @@ namespace cymeDex
                                                                     curveLoopTemp = quariTorUtilities.getCurveLoopFromOpennings(openning);
                                                                     vt = wallface.FaceNormal;
                                                                 }
+                                                            }
+                                                            // An insert without a cutout loop, such as an embedded
+                                                            // wall, is skipped.
+                                                            if (curveLoopTemp == null)
+                                                            {
+                                                                continue;
                                                             }
 
                                                             var curveLoopTempList = new List<CurveLoop>();
@@ -1511,7 +1523,7 @@ namespace cymeDex
                                                             results.Add(new Tuple<string, string>(roomNumber, wall.Id.ToString()));
 
                                                             mensaje = true;
-                                                            listOfAcceptedAreas2.Add(wallFace.Area);
+                                                            listOfAcceptedAreas2.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
                                                             continue;
                                                         }
 
@@ -1644,7 +1656,7 @@ namespace cymeDex
                                                                 // overlap this baseboard leaves it unchanged.
                                                                 foreach (var item in bathTubsGarden)
                                                                 {
-                                                                    if (item.Room.Name.ToLower().Contains("bath"))
+                                                                    if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                                     {
                                                                         var bathtub = quariTorUtilities.getSolidFromElement(item);
                                                                         if (bathtub == null)
@@ -1879,7 +1891,7 @@ namespace cymeDex
                                                             }
                                                         }
 
-                                                        listOfAcceptedAreas2.Add(wallFace.Area);
+                                                        listOfAcceptedAreas2.Add(new Tuple<ElementId, double>(wall.Id, wallFace.Area));
 
 
 
@@ -1913,7 +1925,7 @@ namespace cymeDex
 
             //Untep Rooms
             var spatialElementCalculator3 = new SpatialElementGeometryCalculator(doc, options);
-            // Join reset: every side-bounding wall of every placed room gets Abut at both ends,
+            // Join reset: every side-bounding wall of every enclosed room gets Abut at both ends,
             // whatever join it had before the command ran. This has to stay after the baseboard
             // pass, which measures against the mitred corners set in the wall finish pass. One
             // calculator serves all rooms here.

@@ -657,14 +657,14 @@ namespace cymeDex
 
                     #region ceiling types calculated
 
-                    CeilingType basicCeiling = new FilteredElementCollector(activeDocument).OfClass(typeof(CeilingType)).Cast<CeilingType>().Where(x => x.FamilyName == "Basic Ceiling" || x.Name == "Generic").FirstOrDefault();
+                    CeilingType basicCeiling = new FilteredElementCollector(activeDocument).OfClass(typeof(CeilingType)).Cast<CeilingType>().Where(x => x.FamilyName == "Basic Ceiling" && x.Name == "Generic").FirstOrDefault();
                     if (basicCeiling == null)
                     {
                         TaskDialog.Show("TBR-03", "Ceiling family type not found: \"Basic Ceiling - Generic\" ");
                         t.RollBack();
                         return Result.Failed;
                     }
-                    CeilingType compoundCeilingSA12 = new FilteredElementCollector(activeDocument).OfClass(typeof(CeilingType)).Cast<CeilingType>().Where(x => x.FamilyName == "Compound Ceiling" || x.Name == "Soffit Above Entire Kitchen - H12\"").FirstOrDefault();
+                    CeilingType compoundCeilingSA12 = new FilteredElementCollector(activeDocument).OfClass(typeof(CeilingType)).Cast<CeilingType>().Where(x => x.FamilyName == "Compound Ceiling" && x.Name == "Soffit Above Entire Kitchen - H12\"").FirstOrDefault();
                     if (compoundCeilingSA12 == null)
                     {
                         TaskDialog.Show("TBR-03", "Ceiling family type not found: \"Compound Ceiling - Soffit Above Entire Kitchen - H12\" ");
@@ -1009,10 +1009,15 @@ namespace cymeDex
                 if (spaces.Any())
                 {
                     // Ceiling level i is paired with floor level i in the same index order used
-                    // for the elevation pass above.
+                    // for the elevation pass above. Floor levels past the last ceiling level are
+                    // not processed.
                     int i = 0;
                     foreach (Level pLevel in levels)
                     {
+                        if (i >= ceilingsLevels.Count)
+                        {
+                            break;
+                        }
                         Level cLevel = ceilingsLevels[i];
                         i++;
                         foreach (SpatialElement spaceDoor in spaces)
@@ -1102,9 +1107,9 @@ namespace cymeDex
                                                 }
                                                 else if (lightCeiling.Contains(lightName))
                                                 {
-                                                    // The room must have received a ceiling in the
-                                                    // general pass, or this dictionary lookup throws.
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    // A room that received no ceiling in the general
+                                                    // pass gets a null ceiling, and no fixture is placed.
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     // The face value is the fixture count. Ceiling
                                                     // fixtures are laid out around the room centroid at
                                                     // 2 ft steps along X, and at (2,2) for a fourth
@@ -1154,7 +1159,7 @@ namespace cymeDex
                                                 }
                                                 else if (lightCeiling.Contains(lightName))
                                                 {
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     if (lightFace == "1")
                                                     {
                                                         quariTorUtilities.placeCeilingLightingFixtureFromLFname(lightName, centroidV, cLevel, ceiling, activeDocument);
@@ -1194,7 +1199,7 @@ namespace cymeDex
                                                 else if (lightCeiling.Contains(lightName1))
                                                 {
 
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     // The second type's positions depend on how many
                                                     // slots the first type took, so the fixtures do not
                                                     // overlap. For example, a first count of 2 uses −2
@@ -1298,7 +1303,7 @@ namespace cymeDex
                                                 }
                                                 else if (lightCeiling.Contains(lightName))
                                                 {
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     if (lightFace == "1")
                                                     {
                                                         quariTorUtilities.placeCeilingLightingFixtureFromLFname(lightName, centroidV, cLevel, ceiling, activeDocument);
@@ -1338,7 +1343,7 @@ namespace cymeDex
                                                 }
                                                 else if (lightCeiling.Contains(lightName1))
                                                 {
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     if (lightFace == "1")
                                                     {
                                                         if (lightFace1 == "1")
@@ -1419,7 +1424,7 @@ namespace cymeDex
                                                 }
                                                 else if (lightCeiling.Contains(lightName2))
                                                 {
-                                                    Ceiling ceiling = ceilingsPerRoomDict[roomString];
+                                                    Ceiling ceiling = ceilingsPerRoomDict.ContainsKey(roomString) ? ceilingsPerRoomDict[roomString] : null;
                                                     // Both faces are parsed as integers here, so the
                                                     // first two entries must hold numeric counts. The
                                                     // branch taken depends on how many of the four slots
@@ -2125,8 +2130,9 @@ namespace cymeDex
                                     if (bathTub != null)
                                     {
                                         // A tub with no tub data but some shower data is switched
-                                        // to the first shower type. It is then re-read so the
-                                        // shower branch below treats it as the shower.
+                                        // to the first shower type. It is then re-read as the
+                                        // shower and dropped as the tub, so the shower branch
+                                        // below treats it as the shower.
                                         if (bathTubWallFinishes[index] == string.Empty && bathTubFinishDepths[index] == string.Empty && bathTubFinishHeights[index] == string.Empty && bathTubFinishWidths[index] == string.Empty)
                                         {
                                             if (showerWallFinishes[index] != string.Empty || showerFinishTypes[index] != string.Empty || showerFinishHeights[index] != string.Empty || showerFinishWidths[index] != string.Empty || showerFinishDepths[index] != string.Empty || showerDoors[index] != string.Empty)
@@ -2138,6 +2144,7 @@ namespace cymeDex
                                                     // The same element keeps its id, so the new type is
                                                     // picked up by fetching it again.
                                                     showerTub = activeDocument.GetElement(bathTub.Id) as FamilyInstance;
+                                                    bathTub = null;
                                                 }
                                             }
                                         }

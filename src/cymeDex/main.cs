@@ -273,7 +273,8 @@ namespace cymeDex
         public bool IsCommandAvailable(UIApplication uiApp, CategorySet catSet)
         {
             UIDocument uidoc = uiApp.ActiveUIDocument;
-            // This dereferences the active UI document without checking for null.
+            // With no project open there is no active UI document, so nothing is available.
+            if (uidoc == null) { return false; }
             Document doc = uidoc.Document;
             Autodesk.Revit.DB.View viewAct = doc.ActiveView;
 

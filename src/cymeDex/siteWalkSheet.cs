@@ -572,6 +572,10 @@ namespace cymeDex
                 // released on every exit path below, so no Excel process stays behind.
                 Microsoft.Office.Interop.Excel.ApplicationClass app = new Microsoft.Office.Interop.Excel.ApplicationClass();
 
+                // A missing sheet or an unreadable cell throws below; the catch quits and releases
+                // Excel and rolls back before the error goes on.
+                try
+                {
                 if (app != null)
                 {
                     // The workbook is opened with every optional argument left at its default.
@@ -1005,6 +1009,8 @@ namespace cymeDex
                     t.RollBack();
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
+                }
+                catch { app.Quit(); Marshal.ReleaseComObject(app); t.RollBack(); throw; }
 
                 #region normalseted checkboxes and data population
                 // The checklist values are filled only after the spreadsheet values are in the
@@ -1066,7 +1072,7 @@ namespace cymeDex
                 ////// View Template finding and Assigning
                 List<Viewport> viewport = new FilteredElementCollector(doc, activeView.Id)
                 .OfClass(typeof(Viewport))
-                .OfCategory(BuiltInCategory.OST_Viewers)
+                .OfCategory(BuiltInCategory.OST_Viewports)
                 .Cast<Viewport>().ToList();
 
                 //find the new template 

@@ -132,7 +132,6 @@ namespace cymeDex
                 "6.2.Wall Tiles",
                 "6.3.Bath Finishes"
             };
-            WebClient cl = new WebClient();
             string directoryPathPrework = @"C:\ProgramData\Autodesk\ApplicationPlugins\quaritorRevit.bundle\Contents\Utilities\Sitewalkapp";
             if (!Directory.Exists(directoryPathPrework))
             {
@@ -144,7 +143,10 @@ namespace cymeDex
             if (!File.Exists(sitewalkParameters))
             {
                 string urlSiteParam = "https://downloads.example/revit-addins/sources/sitewalkappParam.txt";
-                cl.DownloadFile(urlSiteParam, sitewalkParameters);
+                using (WebClient cl = new WebClient())
+                {
+                    cl.DownloadFile(urlSiteParam, sitewalkParameters);
+                }
             }
             string assemblyPath = Assembly.GetExecutingAssembly().Location;
             string directoryPathSite = Path.GetDirectoryName(assemblyPath);

@@ -95,7 +95,10 @@ namespace utilities
                     if (typeCellValue != string.Empty)
                     {
                         //exclude -Floor at type, rsplit TT246-PLM1 Floor Lamp on "6"
-                        typeCellValue=typeCellValue.Remove(typeCellValue.Length - 6, 6);
+                        if (typeCellValue.Length >= 6)
+                        {
+                            typeCellValue=typeCellValue.Remove(typeCellValue.Length - 6, 6);
+                        }
 
                         // Check if the room number is not in the dictionary
                         if (!lightingPackage.ContainsKey(FromCellValue))
@@ -642,7 +645,7 @@ namespace utilities
                     }
                     XYZ insertPt1 = null, insertPt2 = null;
                     FamilyInstance famOne = null, famTwo = null;
-                    if (LightingQTY == "1")
+                    if (LightingQTY == "1" && null != fs)
                     {
                         // The insert point is half a foot below the highest tessellated edge point
                         // of the mirror. The elevation parameter set below may then override that
@@ -659,7 +662,7 @@ namespace utilities
                             elevationParameter.Set(elevation);
                         }
                     }
-                    else if (LightingQTY == "2")
+                    else if (LightingQTY == "2" && null != fs)
                     {
                         // The two vanity lights sit one internal unit (1 ft) to either side of the
                         // mirror centroid along the wall line. With wCentroid at X=10 on a wall
@@ -747,8 +750,9 @@ namespace utilities
                     }
                 }
                 // For the sconce, the host wall is the one with the largest side-face area. If the
-                // room has no planar wall faces, the list is empty and indexing [0] throws.
+                // room has no planar wall faces, nothing is placed.
                 faceAreaWallList = faceAreaWallList.OrderByDescending(x => x.Item1).ToList();
+                if (!faceAreaWallList.Any()) return;
 
                 Wall nearestWall = faceAreaWallList[0].Item2.Item1;
                 wallDirIN = faceAreaWallList[0].Item2.Item2.FaceNormal.Normalize();
@@ -776,12 +780,12 @@ namespace utilities
                 FamilyInstance famOne = null, famTwo = null;
 
                 // Any quantity other than "1" or "2" places nothing, and so does a wall whose
-                // solid yields no centroid.
-                if (LightingQTY == "1" && null != wCentroid)
+                // solid yields no centroid or a sconce type that is not loaded.
+                if (LightingQTY == "1" && null != wCentroid && null != fs)
                 {
                     famOne = doc.Create.NewFamilyInstance(wCentroid, fs, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                 }
-                else if (LightingQTY == "2" && null != wCentroid)
+                else if (LightingQTY == "2" && null != wCentroid && null != fs)
                 {
                     // For two sconces, one goes at the wall centroid and the other 0.2 ft along
                     // the wall line. wallDir is null for a curved wall.
@@ -902,7 +906,8 @@ namespace utilities
 
                 Solid solidAbove = getSolidFromCabinet(cab);
                 // getSolidFromCabinet can return null when the cabinet has no solid above 0.01
-                // cubic ft, and ComputeCentroid then throws.
+                // cubic ft, and that cabinet is skipped.
+                if (null == solidAbove) continue;
                 XYZ cenAboveTopPt = solidAbove.ComputeCentroid();
 
                 XYZ pntOnWall=null;
@@ -990,9 +995,7 @@ namespace utilities
                 }
                 if (null != pntOnWall && null != insertPt)
                 {
-                    // The under-cabinet symbol fsU is placed for both under and above cabinet
-                    // names, and fsA is never used.
-                    FamilyInstance famOne = doc.Create.NewFamilyInstance(insertPt, fsU, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                    FamilyInstance famOne = doc.Create.NewFamilyInstance(insertPt, name == "Above Cabinet Light" ? fsA : fsU, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                     doc.Regenerate();
 
                     if (!famOne.FacingOrientation.IsAlmostEqualTo(newWallNormal))

@@ -209,13 +209,13 @@ namespace utilities
                             // tied to the Yes/No parameter below.
                             var rectangle = FilledRegion.Create(familyDoc, frType.Id, view.Id, new List<CurveLoop>() { curveLoop });
                             rectangle.SetLineStyleId(gs.Id);
-                            var v = rectangle.get_Parameter(BuiltInParameter.ALL_MODEL_IMAGE);
+                            var v = rectangle.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
                             // The parameter name "<room> <finish>" is the key that
                             // populateDataForCheckBoxFam looks up, so the two formats must stay
-                            // identical. Two schedule rows with the same room name would produce
-                            // the same parameter name twice. Passing true makes this an instance
-                            // parameter, so it can be set on the placed instance.
-                            var param = familyDoc.FamilyManager.AddParameter($"{title} {checkBoxTitles[i]}", GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
+                            // identical. Two schedule rows with the same room name share the
+                            // parameter added for the first one. Passing true makes this an
+                            // instance parameter, so it can be set on the placed instance.
+                            var param = familyDoc.FamilyManager.get_Parameter($"{title} {checkBoxTitles[i]}") ?? familyDoc.FamilyManager.AddParameter($"{title} {checkBoxTitles[i]}", GroupTypeId.Graphics, SpecTypeId.Boolean.YesNo, true);
                             // Every box starts unticked (0). Only the populate step sets a box to
                             // 1.
                             familyDoc.FamilyManager.Set(param, 0);
@@ -316,6 +316,12 @@ namespace utilities
                     // call.
                     createdFamilyInstanceOfCheckBoxFamily = doc.Create.NewFamilyInstance(location, symbol, doc.ActiveView);
 
+                }
+                else
+                {
+                    // Nothing to build: the family document is closed unsaved.
+                    tx.RollBack();
+                    familyDoc.Close(false);
                 }
 
             }
@@ -559,7 +565,7 @@ namespace utilities
                     // The soffit drop is taken as the ceiling's height offset from its level. The
                     // sign is dropped, so a ceiling 0.5 ft below and one 0.5 ft above both count
                     // as 0.5.
-                    var soffSerParam = item.get_Parameter(BuiltInParameter.ROOM_LEVEL_OFFSET_PARAM);
+                    var soffSerParam = item.get_Parameter(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM);
                     if (soffSerParam != null)
                     {
                         soffitDataList.Add(Math.Abs(soffSerParam.AsDouble()));
@@ -571,7 +577,7 @@ namespace utilities
             {
                 foreach (var item in soffitOnlyAboveCabinets)
                 {
-                    var soffSerParam = item.get_Parameter(BuiltInParameter.ROOM_LEVEL_OFFSET_PARAM);
+                    var soffSerParam = item.get_Parameter(BuiltInParameter.CEILING_HEIGHTABOVELEVEL_PARAM);
                     if (soffSerParam != null)
                     {
                         soffitDataList.Add(Math.Abs(soffSerParam.AsDouble()));

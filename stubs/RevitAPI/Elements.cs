@@ -77,7 +77,7 @@ namespace Autodesk.Revit.DB
             region.PutId("ownerView", viewId);
             List<XYZ> points = boundaries.SelectMany(l => l).Select(c => c.GetEndPoint(0)).ToList();
             region.Boxes.Add(new[] { points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z), points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z) });
-            region.AddParameter("Visible", StorageType.Integer, "1", BuiltInParameter.ALL_MODEL_IMAGE);
+            region.AddParameter("Visible", StorageType.Integer, "1", BuiltInParameter.IS_VISIBLE_PARAM);
             return region;
         }
 

@@ -27,6 +27,8 @@ namespace cymeDex.Tests
             Assert.True(new CommandEnabler().IsCommandAvailable(uiApp, new CategorySet()));
             uiApp.ActiveUIDocument.ActiveView = (View)Doc(uiApp).GetElement(new ElementId(4));
             Assert.False(new CommandEnabler().IsCommandAvailable(uiApp, new CategorySet()));
+            // No project open: no active UI document.
+            Assert.False(new CommandEnabler().IsCommandAvailable(new UIApplication(new Autodesk.Revit.ApplicationServices.Application()), new CategorySet()));
         }
 
         [Fact]
@@ -107,6 +109,38 @@ namespace cymeDex.Tests
             // Right of the 0.4 ft wide schedule placed at (0.1, 0.8), one row height down.
             XYZ point = ((LocationPoint)checklist.Location).Point;
             Assert.True(point.IsAlmostEqualTo(new XYZ(0.1 + 1.05 * 0.4, 0.8 - 1.05 * 0.0208, 0), 1e-9));
+        }
+
+        [Fact]
+        public void SiteWalkSheetChecklistGivesRoomsOfOneNameOneSetOfBoxes()
+        {
+            UIApplication uiApp = TestHost.Open("walksheet.model", m => m.Replace("String\tBATH 1\tROOM_NAME", "String\tKITCHEN\tROOM_NAME"));
+
+            using (AnswerFileDialog(null))
+            {
+                Assert.Equal(Result.Succeeded, TestHost.Run<siteWalkSheet>(uiApp).result);
+            }
+
+            Assert.Equal(new[] { "KITCHEN Carpt", "KITCHEN Concrete", "KITCHEN Hardwood", "KITCHEN LVT", "KITCHEN Tile" },
+                Checklist(uiApp).Parameters.Select(p => p.Definition.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void KitchenSoffitDropIsTheCeilingOffsetInInches()
+        {
+            UIApplication uiApp = TestHost.Open("walksheet.model", m => m +
+                "element\t60\tCeiling\ndata\tname\tSoffit Above Entire Kitchen\nparam\tHeight Offset From Level\tDouble\t-1.25\tCEILING_HEIGHTABOVELEVEL_PARAM\n");
+            Document doc = Doc(uiApp);
+
+            using (var t = new Transaction(doc, "kitchen"))
+            {
+                t.Start();
+                new utilities.quariTorUtilitiesS().populateDataForKitchen(doc, TitleBlock(uiApp));
+                t.Commit();
+            }
+
+            Assert.Equal("15", Sheet(uiApp).LookupParameter("Soffit Drop (H)").AsString());
+            Assert.Equal(1, TitleBlock(uiApp).LookupParameter("Soffit Above Entire Kitchen").AsInteger());
         }
 
         [Fact]
