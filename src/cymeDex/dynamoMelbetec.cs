@@ -470,14 +470,14 @@ namespace cymeDex
 
                                                 // Bath rooms: splashes, tubs, showers and surrounds
                                                 // are removed from the finish slab. Splash items
-                                                // come from the category given by a raw id, and
+                                                // come from the Slab Edges category, and
                                                 // their name must contain both 'splash' and
                                                 // 'vanity', in any case.
                                                 if (room.Name.ToLower().Contains("bath"))
                                                 {
                                                     //Buscar clampers lokis que puedan estar tocando y borrarlos: 
                                                     var clampers = new FilteredElementCollector(doc)
-                                                                .OfCategory((BuiltInCategory)(-2001392))
+                                                                .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                                                 .WhereElementIsNotElementType()
                                                                 .Where(x => x.Name.ToLower().Contains("splash") && x.Name.ToLower().Contains("vanity"))
                                                                 .ToList();
@@ -742,7 +742,7 @@ namespace cymeDex
                                                 {
                                                     //Buscar clampers lokis que puedan estar tocando y borrarlos: 
                                                     var clampers = new FilteredElementCollector(doc)
-                                                                .OfCategory((BuiltInCategory)(-2001392))
+                                                                .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                                                 .WhereElementIsNotElementType()
                                                                 .Where(x => x.Name.ToLower().Contains("run-up")).ToList();
                                                     // Same cut as for the bath splashes, applied to
@@ -1093,7 +1093,7 @@ namespace cymeDex
 
             
             var allDoorElements_BA = new FilteredElementCollector(doc)
-                                        .OfCategory((BuiltInCategory)(-2001392))
+                                        .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                         .WhereElementIsNotElementType()
                                         .ToElements().ToList();
 
@@ -1107,7 +1107,7 @@ namespace cymeDex
 
             if (spatialElements.Any())
             {
-                // Each item of the raw-id category gets a room number in 'Countertop Room Name',
+                // Each slab edge gets a room number in 'Countertop Room Name',
                 // chosen by name: splash, run-up or mirror. Items matching none of these keep
                 // their value.
                 foreach (var item in allDoorElements_BA)
@@ -1546,7 +1546,7 @@ namespace cymeDex
                                                         if (spatialElement.Name.ToLower().Contains("bath"))
                                                         {
                                                             var wallsplash = new FilteredElementCollector(doc)
-                                                                       .OfCategory((BuiltInCategory)(-2001392))
+                                                                       .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                                                        .WhereElementIsNotElementType()
                                                                        .Where(x => x.Name.ToLower().Contains("splash")).ToList();
 
@@ -1742,7 +1742,7 @@ namespace cymeDex
                                                         if (spatialElement.Name.ToLower().Contains("kitchen"))
                                                         {
                                                             var wallsplash = new FilteredElementCollector(doc)
-                                                                       .OfCategory((BuiltInCategory)(-2001392))
+                                                                       .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                                                        .WhereElementIsNotElementType()
                                                                        .Where(x => x.Name.ToLower().Contains("run-up")).ToList();
 

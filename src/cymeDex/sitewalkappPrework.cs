@@ -179,9 +179,7 @@ namespace cymeDex
                     {
                         Autodesk.Revit.DB.Category cat = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Casework);
                         Autodesk.Revit.DB.Category cat2 = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Floors);
-                        // This category is cast from a raw number, and the same number is used
-                        // again when collecting otherElements.
-                        Autodesk.Revit.DB.Category cat3 = doc.Settings.Categories.get_Item((BuiltInCategory)(-2001392));
+                        Autodesk.Revit.DB.Category cat3 = doc.Settings.Categories.get_Item(BuiltInCategory.OST_EdgeSlab);
                         Autodesk.Revit.DB.Category cat4 = doc.Settings.Categories.get_Item(BuiltInCategory.OST_LightingFixtures);
                         Autodesk.Revit.DB.Category cat5 = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
                         Autodesk.Revit.DB.Category cat6 = doc.Settings.Categories.get_Item(BuiltInCategory.OST_DataDevices);
@@ -231,7 +229,7 @@ namespace cymeDex
                     .WhereElementIsNotElementType()
                     .ToList<Element>();
             List<Element> otherElements = new FilteredElementCollector(doc)
-                    .OfCategory((BuiltInCategory)(-2001392))
+                    .OfCategory(BuiltInCategory.OST_EdgeSlab)
                     .WhereElementIsNotElementType()
                     .ToList<Element>();
             List<Element> lightingFixtures = new FilteredElementCollector(doc)

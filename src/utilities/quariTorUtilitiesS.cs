@@ -693,9 +693,9 @@ namespace utilities
             var activeview = doc.ActiveView;
             var allRooms = new FilteredElementCollector(doc).OfClass(typeof(SpatialElement)).Where(x => x.Category.Name == "Rooms"  && x.Location != null).ToList();
             var allFamilyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
-            // Every element in the Mirrors category whose name contains "mirror" must be a
-            // SlabEdge, or the cast throws. The mirror height is read from the SlabEdge type.
-            var allmirros = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Mirrors).WhereElementIsNotElementType().Where(x => x.Name.ToLower().Contains("mirror")).Cast<SlabEdge>().ToList();
+            // Mirrors are the slab edges whose name contains "mirror". The mirror height is read
+            // from the SlabEdge type.
+            var allmirros = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_EdgeSlab).WhereElementIsNotElementType().Where(x => x.Name.ToLower().Contains("mirror")).Cast<SlabEdge>().ToList();
             // Bath rooms are those with "bath" in the name, in any case. A "POWDER" room is not in
             // this list unless its name also contains bath.
             var allParts = allRooms.Where(x => x.Name.ToLower().Contains("bath")).ToList();

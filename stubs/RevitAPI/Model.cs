@@ -59,7 +59,6 @@ namespace Autodesk.Revit.DB
         OST_PlumbingFixtures = -2001160,
         OST_SpecialityEquipment = -2001350,
         OST_EdgeSlab = -2001392,
-        OST_Mirrors = -2001393,
         OST_Sheets = -2003100,
         OST_ProjectInformation = -2003101,
         OST_DataDevices = -2008083,
@@ -106,7 +105,6 @@ namespace Autodesk.Revit.DB
                 case BuiltInCategory.OST_PlumbingFixtures: return "Plumbing Fixtures";
                 case BuiltInCategory.OST_SpecialityEquipment: return "Specialty Equipment";
                 case BuiltInCategory.OST_EdgeSlab: return "Slab Edges";
-                case BuiltInCategory.OST_Mirrors: return "Mirrors";
                 case BuiltInCategory.OST_Sheets: return "Sheets";
                 case BuiltInCategory.OST_ProjectInformation: return "Project Information";
                 case BuiltInCategory.OST_DataDevices: return "Data Devices";
