@@ -124,9 +124,9 @@ namespace cymeDex
             {
                 foreach (var wallTile in wallTiles)
                 {
-                    // The parameter is zeroed on every match that has it; elements without it are
-                    // skipped.
-                    var _ComponentModel =  wallTile.get_Parameter(BuiltInParameter.DATUM_ELEVATION_PARAM);
+                    // Room Bounding is turned off on every match that has it; elements without it
+                    // are skipped.
+                    var _ComponentModel =  wallTile.get_Parameter(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING);
                     if (_ComponentModel != null)
                     {
                         _ComponentModel.Set(0);
