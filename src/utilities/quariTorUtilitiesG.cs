@@ -60,8 +60,8 @@ namespace utilities
                         if (keywords.Contains(typeInRange0))
                         {
                             // Add the value from range1 to the dictionary
-                            string typeInRange1 = range1.Value.ToString();
-                            flooringPackage[typeInRange1] = typeInRange0;
+                            string roomInRange1 = range1.Value.ToString();
+                            flooringPackage[roomInRange1] = typeInRange0;
                         }
                     }
                 }
@@ -106,10 +106,10 @@ namespace utilities
                             // Create a tuple with the value from range array 1 and the value from range array 2
                             var tuple = new Tuple<string, string>(qtyCellValue, typeCellValue);
                             // Create a list holding the tuple
-                            var tuple1 = new List<Tuple<string, string>>();
-                            tuple1.Add(tuple);
+                            var tupleList = new List<Tuple<string, string>>();
+                            tupleList.Add(tuple);
                             // Add the value from  range array 1 to the dictionary using the value from range array 2 as the key
-                            lightingPackage[FromCellValue] = tuple1;
+                            lightingPackage[FromCellValue] = tupleList;
                         }
                         // Check if the key already exists in the dictionary
                         else if (lightingPackage.ContainsKey(FromCellValue))
@@ -566,9 +566,9 @@ namespace utilities
                     }
 
                     Element nearestWall = null;
-                    XYZ newWallNormal = null, shortestBeamOut = null;
+                    XYZ newWallNormal = null, wallFaceNormal = null;
                     //find wall near mirror
-                    List<Tuple<Tuple<Element, PlanarFace>, double>> faceAreaWallList = new List<Tuple<Tuple<Element, PlanarFace>, double>>();
+                    List<Tuple<Tuple<Element, PlanarFace>, double>> faceDistanceWallList = new List<Tuple<Tuple<Element, PlanarFace>, double>>();
                     foreach (Face face in roomSolid1.Faces)
                     {
                         IList<SpatialElementBoundarySubface> subfaceList = results1.GetBoundaryFaceInfo(face);
@@ -592,24 +592,24 @@ namespace utilities
                                     {
                                         double distToProjection = planeProjection.XYZPoint.DistanceTo(wCentroid);
 
-                                        faceAreaWallList.Add(new Tuple<Tuple<Element, PlanarFace>, double>(new Tuple<Element, PlanarFace>(wall, roomFace), distToProjection));
+                                        faceDistanceWallList.Add(new Tuple<Tuple<Element, PlanarFace>, double>(new Tuple<Element, PlanarFace>(wall, roomFace), distToProjection));
                                     }
                                 }
                             }
                         }
                     }
-                    if (faceAreaWallList.Any())
+                    if (faceDistanceWallList.Any())
                     {
                         // The nearest side face is the one with the smallest distance from the
                         // mirror centroid to its projection onto the face. A projection that falls
                         // outside the face returns null, and that face is skipped.
-                        faceAreaWallList = faceAreaWallList.OrderBy(x => x.Item2).ToList();
+                        faceDistanceWallList = faceDistanceWallList.OrderBy(x => x.Item2).ToList();
 
-                        nearestWall = faceAreaWallList[0].Item1.Item1;
-                        newWallNormal = faceAreaWallList[0].Item1.Item2.FaceNormal.Normalize();
-                        // shortestBeamOut is kept as the unnormalized normal, and nothing after
+                        nearestWall = faceDistanceWallList[0].Item1.Item1;
+                        newWallNormal = faceDistanceWallList[0].Item1.Item2.FaceNormal.Normalize();
+                        // wallFaceNormal is kept as the unnormalized normal, and nothing after
                         // this point reads it.
-                        shortestBeamOut = faceAreaWallList[0].Item1.Item2.FaceNormal;
+                        wallFaceNormal = faceDistanceWallList[0].Item1.Item2.FaceNormal;
                     }
                     else continue;
 
@@ -754,11 +754,11 @@ namespace utilities
                 faceAreaWallList = faceAreaWallList.OrderByDescending(x => x.Item1).ToList();
                 if (!faceAreaWallList.Any()) return;
 
-                Wall nearestWall = faceAreaWallList[0].Item2.Item1;
+                Wall largestWall = faceAreaWallList[0].Item2.Item1;
                 wallDirIN = faceAreaWallList[0].Item2.Item2.FaceNormal.Normalize();
 
                 //find wall cenPoint
-                Solid wSolid = getSolidFromElement(nearestWall);
+                Solid wSolid = getSolidFromElement(largestWall);
                 XYZ wCentroid = null;
 
                 if (null != wSolid)
@@ -766,7 +766,7 @@ namespace utilities
                     wCentroid = wSolid.ComputeCentroid();
                 }
 
-                var locationCurve = nearestWall.Location as LocationCurve;
+                var locationCurve = largestWall.Location as LocationCurve;
                 XYZ wallDir = null,wallOrig=null;
                 if (locationCurve != null)
                 {
@@ -783,14 +783,14 @@ namespace utilities
                 // solid yields no centroid or a sconce type that is not loaded.
                 if (LightingQTY == "1" && null != wCentroid && null != fs)
                 {
-                    famOne = doc.Create.NewFamilyInstance(wCentroid, fs, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                    famOne = doc.Create.NewFamilyInstance(wCentroid, fs, largestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                 }
                 else if (LightingQTY == "2" && null != wCentroid && null != fs)
                 {
                     // For two sconces, one goes at the wall centroid and the other 0.2 ft along
                     // the wall line. wallDir is null for a curved wall.
-                    famOne = doc.Create.NewFamilyInstance(wCentroid + 0.2 * wallDir.Normalize(), fs, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
-                    famTwo = doc.Create.NewFamilyInstance(wCentroid, fs, nearestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                    famOne = doc.Create.NewFamilyInstance(wCentroid + 0.2 * wallDir.Normalize(), fs, largestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                    famTwo = doc.Create.NewFamilyInstance(wCentroid, fs, largestWall, room.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                 }
                 doc.Regenerate();
 
@@ -832,7 +832,7 @@ namespace utilities
                 x => x.Symbol.FamilyName.Contains("RANGE HOOD")).FirstOrDefault();
             var oven24Sample = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_PlumbingFixtures).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(
                 x => x.Symbol.FamilyName == "F01" || x.Symbol.FamilyName == "F02").FirstOrDefault();
-            var oven27Sample = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_SpecialityEquipment).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(
+            var fridgeSample = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_SpecialityEquipment).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(
                 x => x.Name == "Refrigerator 2" || x.Symbol.FamilyName == "FRIDGE").FirstOrDefault();//has to exist rather list order (in case of no new family fridges)
 
             //get forbidden list
@@ -849,9 +849,9 @@ namespace utilities
                     // within the 2 ft radius.
                     XYZ tstPt = new XYZ(loc.X, loc.Y, 0);
 
-                    if (null != oven27Sample)
+                    if (null != fridgeSample)
                     {
-                        if (oven27Sample.Location is LocationPoint tstLoc1)
+                        if (fridgeSample.Location is LocationPoint tstLoc1)
                         {
                             XYZ loc1 = new XYZ(tstLoc1.Point.X, tstLoc1.Point.Y, 0);
                             if (loc1.DistanceTo(tstPt) <= 2)
@@ -915,7 +915,7 @@ namespace utilities
                 XYZ newWallNormal=null;
                 //find wall near cab
 
-                List<Tuple<Tuple<Element, PlanarFace>, double>> faceAreaWallList = new List<Tuple<Tuple<Element, PlanarFace>, double>>();
+                List<Tuple<Tuple<Element, PlanarFace>, double>> faceDistanceWallList = new List<Tuple<Tuple<Element, PlanarFace>, double>>();
                 foreach (Face face in roomSolid1.Faces)
                 {
                     IList<SpatialElementBoundarySubface> subfaceList = results1.GetBoundaryFaceInfo(face);
@@ -946,23 +946,23 @@ namespace utilities
                                 {
                                     double distToProjection = planeProjection.XYZPoint.DistanceTo(cenAboveTopPt);
 
-                                    faceAreaWallList.Add(new Tuple<Tuple<Element, PlanarFace>, double>(new Tuple<Element, PlanarFace>(wall, roomFace), distToProjection));
+                                    faceDistanceWallList.Add(new Tuple<Tuple<Element, PlanarFace>, double>(new Tuple<Element, PlanarFace>(wall, roomFace), distToProjection));
                                 }
                             }
                         }
                     }
                 }
-                if (faceAreaWallList.Any())
+                if (faceDistanceWallList.Any())
                 {
-                    faceAreaWallList = faceAreaWallList.OrderBy(x => x.Item2).ToList();
+                    faceDistanceWallList = faceDistanceWallList.OrderBy(x => x.Item2).ToList();
 
-                    nearestWall = faceAreaWallList[0].Item1.Item1;
-                    newWallNormal = faceAreaWallList[0].Item1.Item2.FaceNormal.Normalize();
+                    nearestWall = faceDistanceWallList[0].Item1.Item1;
+                    newWallNormal = faceDistanceWallList[0].Item1.Item2.FaceNormal.Normalize();
 
                     // pntOnWall is the cabinet centroid projected onto the nearest wall face. It
                     // gives the XY of the light, and the cabinet's lowest or highest edge point
                     // gives the Z.
-                    IntersectionResult planeProjection = faceAreaWallList[0].Item1.Item2.Project(cenAboveTopPt);
+                    IntersectionResult planeProjection = faceDistanceWallList[0].Item1.Item2.Project(cenAboveTopPt);
                     if (planeProjection != null)
                     {
                         pntOnWall = planeProjection.XYZPoint;

@@ -104,18 +104,18 @@ namespace utilities
 
                 // The annotation template ships with a sample text note. The first one found is
                 // removed so it does not show in the placed family.
-                var line = new FilteredElementCollector(familyDoc).OfCategory(BuiltInCategory.OST_TextNotes).FirstOrDefault();
-                if (line != null)
+                var textNote = new FilteredElementCollector(familyDoc).OfCategory(BuiltInCategory.OST_TextNotes).FirstOrDefault();
+                if (textNote != null)
                 {
-                    familyDoc.Delete(line.Id);
+                    familyDoc.Delete(textNote.Id);
                 }
-                var fillPatter = new FilteredElementCollector(familyDoc).OfClass(typeof(FilledRegionType)).FirstOrDefault();
+                var filledRegionType = new FilteredElementCollector(familyDoc).OfClass(typeof(FilledRegionType)).FirstOrDefault();
                 var view = new FilteredElementCollector(familyDoc).OfCategory(BuiltInCategory.OST_Sheets).FirstOrDefault();
 
                 // The grid is built only if the family document has a sheet-category view to draw
                 // in and at least one filled region type. Otherwise nothing is saved, loaded or
                 // placed.
-                if (view != null && fillPatter != null)
+                if (view != null && filledRegionType != null)
                 {
 
                     var activeview = view as View;
@@ -141,20 +141,20 @@ namespace utilities
 
                         }
                     }
-                    var jj = 0;
-                    var frType = fillPatter as FilledRegionType;
+                    var rowIndex = 0;
+                    var frType = filledRegionType as FilledRegionType;
                     // Foreground and background are both set to the same gray, so a ticked box
                     // reads as a solid gray square whatever pattern the type uses.
                     frType.ForegroundPatternColor = new Autodesk.Revit.DB.Color(128, 128, 128);
                     frType.BackgroundPatternColor = new Autodesk.Revit.DB.Color(128, 128, 128);
 
-                    var startPoint = new XYZ(0, 0, 0);
+                    var startPoint = XYZ.Zero;
                     var lPoint = startPoint;
                     // Layout sizes are in feet. Each box outline is a 0.01172 square, the fill is
                     // inset by 0.0015 on every side, and 0.011 is the gap between boxes in a row.
                     var squareHeight = 0.01172;
-                    var squareWidth = 0.0015;
-                    var sqHg2 = 0.011;
+                    var fillInset = 0.0015;
+                    var boxGap = 0.011;
                     // This is the extra vertical gap between rooms, derived from the schedule row
                     // height. For example, a height of 0.02 gives (0.02 - 0.01172) * 1.5 =
                     // 0.01242.
@@ -178,12 +178,12 @@ namespace utilities
                             var l4 = Line.CreateBound(p4, p1);
 
 
-                            // The inner square is inset by squareWidth, so a filled box keeps a
+                            // The inner square is inset by fillInset, so a filled box keeps a
                             // visible margin inside its outline.
-                            var p11 = lPoint + new XYZ(squareWidth, -squareWidth, 0);
-                            var p21 = lPoint + new XYZ(squareHeight - squareWidth, -squareWidth, 0);
-                            var p31 = lPoint + new XYZ(squareHeight - squareWidth, -squareHeight + squareWidth, 0);
-                            var p41 = lPoint + new XYZ(squareWidth, -squareHeight + squareWidth, 0);
+                            var p11 = lPoint + new XYZ(fillInset, -fillInset, 0);
+                            var p21 = lPoint + new XYZ(squareHeight - fillInset, -fillInset, 0);
+                            var p31 = lPoint + new XYZ(squareHeight - fillInset, -squareHeight + fillInset, 0);
+                            var p41 = lPoint + new XYZ(fillInset, -squareHeight + fillInset, 0);
                             var l11 = Line.CreateBound(p11, p21);
                             var l21 = Line.CreateBound(p21, p31);
                             var l31 = Line.CreateBound(p31, p41);
@@ -209,7 +209,7 @@ namespace utilities
                             // tied to the Yes/No parameter below.
                             var rectangle = FilledRegion.Create(familyDoc, frType.Id, view.Id, new List<CurveLoop>() { curveLoop });
                             rectangle.SetLineStyleId(gs.Id);
-                            var v = rectangle.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
+                            var visibilityParam = rectangle.get_Parameter(BuiltInParameter.IS_VISIBLE_PARAM);
                             // The parameter name "<room> <finish>" is the key that
                             // populateDataForCheckBoxFam looks up, so the two formats must stay
                             // identical. Two schedule rows with the same room name share the
@@ -221,7 +221,7 @@ namespace utilities
                             familyDoc.FamilyManager.Set(param, 0);
                             // The fill's visibility follows the Yes/No parameter, so setting the
                             // parameter to 1 shows the gray square.
-                            familyDoc.FamilyManager.AssociateElementParameterToFamilyParameter(v, param);
+                            familyDoc.FamilyManager.AssociateElementParameterToFamilyParameter(visibilityParam, param);
 
 
 
@@ -239,18 +239,18 @@ namespace utilities
 
                             // The next box starts one box width plus the gap to the right. The
                             // column pitch is 0.01172 + 0.011 = 0.02272.
-                            lPoint = p2 + new XYZ(sqHg2, 0, 0);
+                            lPoint = p2 + new XYZ(boxGap, 0, 0);
                         }
                         // Each room row is offset from the start point, not from the previous row.
                         // Row n (counting from 0) starts at y = -(gap + 0.01172) * n. With the
                         // 0.01242 gap from the example above, row 1 sits at y = -0.02414 and row 2
                         // at y = -0.04828.
-                        var translation_vector = -(translation_vector_height + squareHeight) * (jj + 1);
+                        var translation_vector = -(translation_vector_height + squareHeight) * (rowIndex + 1);
 
                         // x resets to 0 here, because lPoint was moved right across the row inside
                         // the inner loop.
                         lPoint = startPoint + new XYZ(0, translation_vector, 0);
-                        jj++;
+                        rowIndex++;
                     }
 
                     // The family document's transaction has to be closed before SaveAs.
@@ -293,12 +293,12 @@ namespace utilities
 
                     // Load the family file into the project
                     doc.LoadFamily(folderBase + familyName + ".rfa", new FamilyLoadSettings(), out checkBoxFamily);
-                    var id = checkBoxFamily.GetFamilySymbolIds();
+                    var symbolIds = checkBoxFamily.GetFamilySymbolIds();
 
                     FamilySymbol symbol = null;
                     // Every type is activated, and the last one found is used for placement. A
                     // generic annotation family from this template normally has a single type.
-                    foreach (var item in id)
+                    foreach (var item in symbolIds)
                     {
                         if (doc.GetElement(item) is FamilySymbol fs)
 
@@ -358,10 +358,10 @@ namespace utilities
             shareGroup = defFile.Groups.get_Item(sharedParaGroup);
             // The category bound is Sheets, so the parameters appear on each sheet. The populate
             // methods write several of these through doc.ActiveView.
-            Autodesk.Revit.DB.Category CatRoom = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Sheets);
+            Autodesk.Revit.DB.Category sheetCategory = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Sheets);
             CategorySet catSet = app.Create.NewCategorySet();
-            catSet.Insert(CatRoom);
-            InstanceBinding instanceBind = app.Create.NewInstanceBinding((CategorySet)catSet);
+            catSet.Insert(sheetCategory);
+            InstanceBinding instanceBind = app.Create.NewInstanceBinding(catSet);
             if (shareGroup != null)
             {
                 foreach (ExternalDefinition def in shareGroup.Definitions)
@@ -439,9 +439,9 @@ namespace utilities
         public void populateDataForGeneral(Document doc, FamilyInstance titleBlock)
         {
             var allFamilyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
-            // These are ceiling elements, despite the variable name. Vaulted ceilings are found by
+            // These are ceiling elements. Vaulted ceilings are found by
             // ceiling type name.
-            var allFloors = new FilteredElementCollector(doc).OfClass(typeof(Ceiling)).WhereElementIsNotElementType().ToList();
+            var allCeilings = new FilteredElementCollector(doc).OfClass(typeof(Ceiling)).WhereElementIsNotElementType().ToList();
             var allRooms = new FilteredElementCollector(doc).OfClass(typeof(SpatialElement)).Where(x => x.Category.Name == "Rooms" && x.Location != null).ToList();
 
 
@@ -452,7 +452,7 @@ namespace utilities
             var existWDSideBySide = allFamilyInstances.Where(x => x.Name.Equals("W/D - Side By Side") && x.Category.Id == new ElementId(BuiltInCategory.OST_SpecialityEquipment)).Count() > 0;
             var existWDStacked = allFamilyInstances.Where(x => x.Name.Equals("W/D - Stacked") && x.Category.Id == new ElementId(BuiltInCategory.OST_SpecialityEquipment)).Count() > 0;
 
-            var existVaultedCeiling = allFloors.Where(x => x.Name.Contains("Vaulted Ceiling")).Count() > 0;
+            var existVaultedCeiling = allCeilings.Where(x => x.Name.Contains("Vaulted Ceiling")).Count() > 0;
 
             // These are counts, not flags, because the blind fields take the number of blinds.
             var existHorizontalBlinds = allFamilyInstances.Where(x => x.Name.Equals("Horizontal Blind") || x.Symbol.FamilyName.Equals("Horizontal Blind")).Count();
@@ -540,7 +540,7 @@ namespace utilities
         public void populateDataForKitchen(Document doc, FamilyInstance titleBlock)
         {
             var allFamilyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
-            var allFloors = new FilteredElementCollector(doc).OfClass(typeof(Ceiling)).WhereElementIsNotElementType().ToList();
+            var allCeilings = new FilteredElementCollector(doc).OfClass(typeof(Ceiling)).WhereElementIsNotElementType().ToList();
 
             //VentHood
             var existVentHood = allFamilyInstances.Where(x => x.Name.ToLower().Contains("hood") || x.Symbol.Family.Name.ToLower().Contains("hood")).Count();
@@ -549,18 +549,18 @@ namespace utilities
             var existMicrowave = allFamilyInstances.Where(x => (x.Name.ToLower().Contains("microwave") || x.Symbol.Family.Name.ToLower().Contains("microwave")) && x.Category.Id == new ElementId(BuiltInCategory.OST_SpecialityEquipment)).Count();
 
             //floor        Soffit Above Entire Kitchen   Soffit Above Cabinets Only
-            var vaultedCeiling = allFloors.Where(x => x.Name.Contains("Rised Ceiling")).Count();
+            var raisedCeilingCount = allCeilings.Where(x => x.Name.Contains("Rised Ceiling")).Count();
             // These queries are lazy and are run again by each Any, foreach and Count below. Each
             // run gives the same result because the list behind them is not changed.
-            var soffitAboveEnithreKitchen = allFloors.Where(x => x.Name.Contains("Soffit Above Entire Kitchen"));
-            var soffitOnlyAboveCabinets = allFloors.Where(x => x.Name.Contains("Soffit Only Above Cabinets"));
+            var soffitAboveEntireKitchen = allCeilings.Where(x => x.Name.Contains("Soffit Above Entire Kitchen"));
+            var soffitOnlyAboveCabinets = allCeilings.Where(x => x.Name.Contains("Soffit Only Above Cabinets"));
             List<double> soffitDataList = new List<double>();
             double soffitHeight = 0;
 
 
-            if (soffitAboveEnithreKitchen.Any())
+            if (soffitAboveEntireKitchen.Any())
             {
-                foreach (var item in soffitAboveEnithreKitchen)
+                foreach (var item in soffitAboveEntireKitchen)
                 {
                     // The soffit drop is taken as the ceiling's height offset from its level. The
                     // sign is dropped, so a ceiling 0.5 ft below and one 0.5 ft above both count
@@ -596,20 +596,20 @@ namespace utilities
 
 
             //Refrigerator
-            var reriger = allFamilyInstances.Where(x => x.Name.ToLower().Contains("refrigerator") && x.Category.Id == new ElementId(BuiltInCategory.OST_SpecialityEquipment)).FirstOrDefault();
+            var refrigerator = allFamilyInstances.Where(x => x.Name.ToLower().Contains("refrigerator") && x.Category.Id == new ElementId(BuiltInCategory.OST_SpecialityEquipment)).FirstOrDefault();
 
             double width = 0;
             double height = 0;
-            if (reriger != null)
+            if (refrigerator != null)
             {
-                var wid = reriger.LookupParameter("Width O/A");
+                var wid = refrigerator.LookupParameter("Width O/A");
                 if (wid != null)
                 {
                     // Feet to whole inches. For example, 2.75 ft gives 33 and 5.9 ft gives 71.
                     width = Math.Round(wid.AsDouble() * 12, 0);
                 }
 
-                var hg = reriger.LookupParameter("Height O/A");
+                var hg = refrigerator.LookupParameter("Height O/A");
                 if (hg != null)
                 {
                     height = Math.Round(hg.AsDouble() * 12, 0);
@@ -638,18 +638,18 @@ namespace utilities
             }
             if (titleBlock != null)
             {
-                var ModelParam_pc_RaisedCeiling = titleBlock.LookupParameter("Soffit Above Entire Kitchen");
-                if (ModelParam_pc_RaisedCeiling != null)
+                var ModelParam_pc_SoffitAboveKitchen = titleBlock.LookupParameter("Soffit Above Entire Kitchen");
+                if (ModelParam_pc_SoffitAboveKitchen != null)
                 {
-                    ModelParam_pc_RaisedCeiling.Set(soffitAboveEnithreKitchen.Count() > 0 ? 1 : 0);
+                    ModelParam_pc_SoffitAboveKitchen.Set(soffitAboveEntireKitchen.Count() > 0 ? 1 : 0);
                 }
             }
             if (titleBlock != null)
             {
-                var ModelParam_pc_VaultedCeiling = titleBlock.LookupParameter("Soffit Above Cabinets Only");
-                if (ModelParam_pc_VaultedCeiling != null)
+                var ModelParam_pc_SoffitAboveCabinets = titleBlock.LookupParameter("Soffit Above Cabinets Only");
+                if (ModelParam_pc_SoffitAboveCabinets != null)
                 {
-                    ModelParam_pc_VaultedCeiling.Set(soffitOnlyAboveCabinets.Count() > 0 ? 1 : 0);
+                    ModelParam_pc_SoffitAboveCabinets.Set(soffitOnlyAboveCabinets.Count() > 0 ? 1 : 0);
                 }
             }
             if (titleBlock != null)
@@ -695,14 +695,14 @@ namespace utilities
             var allFamilyInstances = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
             // Mirrors are the slab edges whose name contains "mirror". The mirror height is read
             // from the SlabEdge type.
-            var allmirros = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_EdgeSlab).WhereElementIsNotElementType().Where(x => x.Name.ToLower().Contains("mirror")).Cast<SlabEdge>().ToList();
+            var allMirrors = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_EdgeSlab).WhereElementIsNotElementType().Where(x => x.Name.ToLower().Contains("mirror")).Cast<SlabEdge>().ToList();
             // Bath rooms are those with "bath" in the name, in any case. A "POWDER" room is not in
             // this list unless its name also contains bath.
-            var allParts = allRooms.Where(x => x.Name.ToLower().Contains("bath")).ToList();
-            List<Tuple<Element, XYZ>> partIds = new List<Tuple<Element, XYZ>>();
-            if (allParts.Any())
+            var bathRooms = allRooms.Where(x => x.Name.ToLower().Contains("bath")).ToList();
+            List<Tuple<Element, XYZ>> bathCentres = new List<Tuple<Element, XYZ>>();
+            if (bathRooms.Any())
             {
-                foreach (var item in allParts)
+                foreach (var item in bathRooms)
                 {
                     var bb = item.get_BoundingBox(null);
                     if (bb != null)
@@ -711,13 +711,13 @@ namespace utilities
                         // finding the bath nearest a powder-room mirror.
                         var centriod = (bb.Min + bb.Max) / 2;
                        
-                        partIds.Add(new Tuple<Element, XYZ>(item, centriod));
+                        bathCentres.Add(new Tuple<Element, XYZ>(item, centriod));
                     }
                 }
             }
-            if (allmirros.Any())
+            if (allMirrors.Any())
             {
-                foreach (var mirror in allmirros)
+                foreach (var mirror in allMirrors)
                 {
                     var mirrorType = mirror.SlabEdgeType;
                     var ModelParam_pc_Mirrorheight = mirrorType.LookupParameter("Shared Height");
@@ -742,22 +742,21 @@ namespace utilities
                             {
                                 // A mirror inside a powder room is written to the bath whose
                                 // centre is nearest the mirror. This needs at least one bath room
-                                // with a bounding box, or allParts2[0] has nothing to read.
+                                // with a bounding box, or bathsByDistance[0] has nothing to read.
                                 if (item.Name.Contains("POWDER"))
                                 {
-                                    var allParts2 = new List<Tuple<double, Element>>();
+                                    var bathsByDistance = new List<Tuple<double, Element>>();
 
 
-                                    foreach (var td in partIds)
+                                    foreach (var bath in bathCentres)
                                     {
-                                        var x = td.Item2;
-                                        var distance = centriodMirror.DistanceTo(x);
-                                        allParts2.Add(new Tuple<double, Element>(distance, td.Item1));
+                                        var distance = centriodMirror.DistanceTo(bath.Item2);
+                                        bathsByDistance.Add(new Tuple<double, Element>(distance, bath.Item1));
                                     }
 
-                                    allParts2 = allParts2.OrderBy(x => x.Item1).ToList();
+                                    bathsByDistance = bathsByDistance.OrderBy(x => x.Item1).ToList();
 
-                                    var ownerRoom = allParts2[0].Item2;
+                                    var ownerRoom = bathsByDistance[0].Item2;
                                     // "BATH 1" is tested before "BATH 2", so a name such as "BATH
                                     // 10" is treated as Bath 1. Other bath names go to the plain
                                     // "Bath" field.
@@ -832,7 +831,7 @@ namespace utilities
 
                     var sfSerParam = sf.LookupParameter("Surround Height");
                     var centriodTile = getCentroidFromElement(sf);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -881,7 +880,7 @@ namespace utilities
 
                     var sfSerParam = sf.LookupParameter("Surround Height");
                     var centriodTile = getCentroidFromElement(sf);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb =  item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -925,7 +924,7 @@ namespace utilities
                 foreach (var ts in allTubStandard)
                 {
                     var centriodTS = getCentroidFromElement(ts);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -974,7 +973,7 @@ namespace utilities
                 foreach (var ts in allTubGarden)
                 {
                     var centriodTG = getCentroidFromElement(ts);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -1019,7 +1018,7 @@ namespace utilities
                 foreach (var bs in allBathSurround)
                 {
                     var centriodTG = getCentroidFromElement(bs);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -1065,7 +1064,7 @@ namespace utilities
                 foreach (var bs in allShowerSurround)
                 {
                     var centriodTG = getCentroidFromElement(bs);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
@@ -1111,7 +1110,7 @@ namespace utilities
                 foreach (var bs in allShowerDoor)
                 {
                     var centriodTG = getCentroidFromElement(bs);
-                    foreach (var item in allParts)
+                    foreach (var item in bathRooms)
                     {
                         var bb = item.get_BoundingBox(null);
                         var offset = 0.2;
