@@ -126,10 +126,10 @@ namespace cymeDex
                 {
                     // Room Bounding is turned off on every match that has it; elements without it
                     // are skipped.
-                    var _ComponentModel =  wallTile.get_Parameter(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING);
-                    if (_ComponentModel != null)
+                    var roomBoundingParam =  wallTile.get_Parameter(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING);
+                    if (roomBoundingParam != null)
                     {
-                        _ComponentModel.Set(0);
+                        roomBoundingParam.Set(0);
                     }
                 }
             }
@@ -141,16 +141,16 @@ namespace cymeDex
                                         .ToList();
             if (instances.Any())
             {
-                var libraryData = new List<string>();
+                var processedTypeNames = new List<string>();
                 foreach (var instance in instances)
                 {
                     
                     if (instance is FamilyInstance inst)
                     {
                         var familySymbol = inst.Symbol; // Obtener el tipo de familia del elemento
-                        // libraryData allows one write per type name, so when types of different
+                        // processedTypeNames allows one write per type name, so when types of different
                         // families share a name, only the first one met is written.
-                        if (!libraryData.Contains(familySymbol.Name))
+                        if (!processedTypeNames.Contains(familySymbol.Name))
                         {
                            
                             var param = familySymbol.LookupParameter("CASK SKU Number");
@@ -160,7 +160,7 @@ namespace cymeDex
                                 param.Set(familySymbol.Name);
                             }
 
-                            libraryData.Add(familySymbol.Name);
+                            processedTypeNames.Add(familySymbol.Name);
                         }
                         
                     }
@@ -357,7 +357,7 @@ namespace cymeDex
                                         // Verificar si la cara es planar
                                         if (wallFace is PlanarFace)
                                         {
-                                            var wallface = wallFace as PlanarFace;
+                                            var planarWallFace = wallFace as PlanarFace;
                                             if (!listOfAcceptedAreas.Contains(new Tuple<ElementId, double>(wall.Id, wallFace.Area)))
                                             {
                                                 // FindInserts arguments: rectangular openings yes,
@@ -388,7 +388,7 @@ namespace cymeDex
                                                             if (openning != null)
                                                             {
                                                                 curveLoopTemp = quariTorUtilities.getCurveLoopFromOpennings(openning);
-                                                                vt = wallface.FaceNormal;
+                                                                vt = planarWallFace.FaceNormal;
                                                             }
                                                         }
                                                         // An insert without a cutout loop, such as an embedded
@@ -432,7 +432,7 @@ namespace cymeDex
                                                     // thin slab lying on the finish face. Every later
                                                     // cut works on this slab, and the finish area is
                                                     // read back from it at the end.
-                                                    groupedSolids = GeometryCreationUtilities.CreateExtrusionGeometry(wallface.GetEdgesAsCurveLoops(), wallface.FaceNormal, tolerance);
+                                                    groupedSolids = GeometryCreationUtilities.CreateExtrusionGeometry(planarWallFace.GetEdgesAsCurveLoops(), planarWallFace.FaceNormal, tolerance);
                                                 }
                                                 catch
                                                 {
@@ -485,19 +485,19 @@ namespace cymeDex
                                                     {
                                                         // Only items whose centroid lies in this room are
                                                         // used. The collector itself spans the whole model.
-                                                        var inderBathCentroid = quariTorUtilities.getCentroidFromElement(item);
-                                                        var inderBath = quariTorUtilities.isElementInsideRoom(room, inderBathCentroid);
-                                                        if (inderBath) 
+                                                        var itemCentroid = quariTorUtilities.getCentroidFromElement(item);
+                                                        var insideRoom = quariTorUtilities.isElementInsideRoom(room, itemCentroid);
+                                                        if (insideRoom) 
                                                         {
                                                             // Obtén el Solid del elemento
-                                                            Solid familyInstanceSolid = quariTorUtilities.getSolidFromElement(item);
+                                                            Solid itemSolid = quariTorUtilities.getSolidFromElement(item);
 
-                                                            if (familyInstanceSolid == null)
+                                                            if (itemSolid == null)
                                                             {
                                                                 continue;
                                                             }
                                                             // Obtén las caras del Solid
-                                                            FaceArray faces = familyInstanceSolid.Faces;
+                                                            FaceArray faces = itemSolid.Faces;
                                                             var ignorefaces = new List<Solid>();
                                                             var facesToIgnore = new List<Solid>();
                                                             foreach (Face face2 in faces)
@@ -639,13 +639,13 @@ namespace cymeDex
                                                     // room. Each shower's own vertical faces, except the
                                                     // two smallest, get 0.15 ft slabs that join the
                                                     // shower before it is subtracted.
-                                                    var bathShowerSolids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
+                                                    var bathShowers = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
                                                                    .Cast<FamilyInstance>().Where(x => x.Name.ToLower().Contains("shower") &&
                                                                                                       (x.Name.ToLower().Contains("tile") ||
                                                                                                        x.Name.ToLower().Contains("surround"))).ToList();
-                                                    if (bathShowerSolids.Any())
+                                                    if (bathShowers.Any())
                                                     {
-                                                        foreach (var item in bathShowerSolids)
+                                                        foreach (var item in bathShowers)
                                                         {
                                                             if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                             {
@@ -688,13 +688,13 @@ namespace cymeDex
                                                     // Surrounds need 'bath' plus either 'surround' or
                                                     // 'tile' in the name, and are treated the same way
                                                     // as showers.
-                                                    var bathSurroundSolids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
+                                                    var bathSurrounds = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
                                                             .Cast<FamilyInstance>().Where(x => x.Name.ToLower().Contains("bath") &&
                                                                                                (x.Name.ToLower().Contains("surround") ||
                                                                                                 x.Name.ToLower().Contains("tile"))).ToList();
-                                                    if (bathSurroundSolids.Any())
+                                                    if (bathSurrounds.Any())
                                                     {
-                                                        foreach (var item in bathSurroundSolids)
+                                                        foreach (var item in bathSurrounds)
                                                         {
                                                             if (item.Room != null && item.Room.Name.ToLower().Contains("bath"))
                                                             {
@@ -750,18 +750,18 @@ namespace cymeDex
                                                     // room.
                                                     foreach (var item in clampers)
                                                     {
-                                                        var inderBathCentroid = quariTorUtilities.getCentroidFromElement(item);
-                                                        var inderBath = quariTorUtilities.isElementInsideRoom(room, inderBathCentroid);
-                                                        if (inderBath)
+                                                        var itemCentroid = quariTorUtilities.getCentroidFromElement(item);
+                                                        var insideRoom = quariTorUtilities.isElementInsideRoom(room, itemCentroid);
+                                                        if (insideRoom)
                                                         {
                                                             // Obtén el Solid del elemento
-                                                            Solid familyInstanceSolid = quariTorUtilities.getSolidFromElement(item);
-                                                            if (familyInstanceSolid == null)
+                                                            Solid itemSolid = quariTorUtilities.getSolidFromElement(item);
+                                                            if (itemSolid == null)
                                                             {
                                                                 continue;
                                                             }
                                                             // Obtén las caras del Solid
-                                                            FaceArray faces = familyInstanceSolid.Faces;
+                                                            FaceArray faces = itemSolid.Faces;
                                                             var ignorefaces = new List<Solid>();
                                                             var facesToIgnore = new List<Solid>();
                                                             foreach (Face face2 in faces)
@@ -883,7 +883,7 @@ namespace cymeDex
                                                                     // Finish is removed only where that slab meets the
                                                                     // 0.1 ft finish slab, so casework whose face lies
                                                                     // well away from this wall leaves it unchanged.
-                                                                    var wallNormal = wallface.FaceNormal;
+                                                                    var wallNormal = planarWallFace.FaceNormal;
                                                                     var frontFaces = new List<Tuple<Autodesk.Revit.DB.PlanarFace, double>>();
                                                                     if (caseworkSolid != null)
                                                                     {
@@ -931,7 +931,7 @@ namespace cymeDex
                                                                 else if (fillerRoom.Name.ToLower().Contains("kitchen"))
                                                                 {
                                                                     var fillerSolid = quariTorUtilities.getAcumSolidFromElement(filler);
-                                                                    var wallNormal = wallface.FaceNormal;
+                                                                    var wallNormal = planarWallFace.FaceNormal;
                                                                     var frontFaces = new List<Tuple<Autodesk.Revit.DB.PlanarFace, double>>();
                                                                     if (fillerSolid != null)
                                                                     {
@@ -977,7 +977,7 @@ namespace cymeDex
                                                             {
                                                                 if (planarFace.FaceNormal.Z != 1 && planarFace.FaceNormal.Z != -1)
                                                                 {
-                                                                    if (!planarFace.FaceNormal.IsAlmostEqualTo(wallface.FaceNormal) && !planarFace.FaceNormal.IsAlmostEqualTo(-wallface.FaceNormal))
+                                                                    if (!planarFace.FaceNormal.IsAlmostEqualTo(planarWallFace.FaceNormal) && !planarFace.FaceNormal.IsAlmostEqualTo(-planarWallFace.FaceNormal))
                                                                     {
                                                                         Solid extrudedGeo = GeometryCreationUtilities.CreateExtrusionGeometry(planarFace.GetEdgesAsCurveLoops(), planarFace.FaceNormal, tolerance * 25);
                                                                         Solid extrudedGeo2 = GeometryCreationUtilities.CreateExtrusionGeometry(planarFace.GetEdgesAsCurveLoops(), -planarFace.FaceNormal, tolerance * 25);
@@ -1032,7 +1032,7 @@ namespace cymeDex
                                                     {
                                                         // Obtén el vector normal de la cara
                                                         XYZ normal = planarFace.FaceNormal;
-                                                        if (normal.IsAlmostEqualTo(-wallface.FaceNormal))
+                                                        if (normal.IsAlmostEqualTo(-planarWallFace.FaceNormal))
                                                         {
                                                             // Drawing needs both the toggle and a material; the
                                                             // area on the next lines is added either way.
@@ -1072,12 +1072,12 @@ namespace cymeDex
                             }
                         }
                         //wall finish
-                        var volumeparam = room.LookupParameter("Wall Finish Area");
+                        var wallFinishParam = room.LookupParameter("Wall Finish Area");
                         // 'Wall Finish Area' gets the room total in square feet. Rooms without the
                         // parameter are left alone.
-                        if (volumeparam != null)
+                        if (wallFinishParam != null)
                         {
-                            volumeparam.Set(wallfinishroom);
+                            wallFinishParam.Set(wallfinishroom);
                         }
                         wallfinishroom = 0;
 
@@ -1092,7 +1092,7 @@ namespace cymeDex
 
 
             
-            var allDoorElements_BA = new FilteredElementCollector(doc)
+            var allSlabEdgeElements_BA = new FilteredElementCollector(doc)
                                         .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                         .WhereElementIsNotElementType()
                                         .ToElements().ToList();
@@ -1110,36 +1110,36 @@ namespace cymeDex
                 // Each slab edge gets a room number in 'Countertop Room Name',
                 // chosen by name: splash, run-up or mirror. Items matching none of these keep
                 // their value.
-                foreach (var item in allDoorElements_BA)
+                foreach (var item in allSlabEdgeElements_BA)
                 {
-                    var baseBoardParam = item.LookupParameter("Countertop Room Name");
+                    var countertopRoomNameParam = item.LookupParameter("Countertop Room Name");
                     // Splash: the first room in spatialElements that contains the item's centroid.
                     if (item.Name.ToLower().Contains("splash"))
                     {
-                        var temp = quariTorUtilities.getCentroidFromElement(item);
-                        Autodesk.Revit.DB.Architecture.Room tubRoom = null;
+                        var splashCentroid = quariTorUtilities.getCentroidFromElement(item);
+                        Autodesk.Revit.DB.Architecture.Room splashRoom = null;
                         foreach (var realRoom in spatialElements)
                         {
                             var roomTemp = realRoom as Autodesk.Revit.DB.Architecture.Room;
                             if (roomTemp != null)
                             {
-                                if (quariTorUtilities.isElementInsideRoom(roomTemp, temp))
+                                if (quariTorUtilities.isElementInsideRoom(roomTemp, splashCentroid))
                                 {
-                                    tubRoom = roomTemp;
+                                    splashRoom = roomTemp;
                                     break;
                                 }
                             }
                             
                         }
-                        if (tubRoom != null)
+                        if (splashRoom != null)
                         {
-                            var param = tubRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                            var param = splashRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
                             if (param != null)
                             {
                                 string value = param.AsString();
-                                if (baseBoardParam != null)
+                                if (countertopRoomNameParam != null)
                                 {
-                                    baseBoardParam.Set(value);
+                                    countertopRoomNameParam.Set(value);
                                 }
                             }
                         }
@@ -1147,7 +1147,7 @@ namespace cymeDex
                     }
                     else if (item.Name.ToLower().Contains("run-up"))
                     {
-                        if (baseBoardParam != null) 
+                        if (countertopRoomNameParam != null) 
                         {
                             Autodesk.Revit.DB.Architecture.Room kitchenRoom = null;
                             foreach (var realRoom in spatialElements)
@@ -1172,9 +1172,7 @@ namespace cymeDex
                                 var param = kitchenRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
                                 if (param != null)
                                 {
-                                    string value = param.AsString();
-
-                                    baseBoardParam.Set(value);
+                                    countertopRoomNameParam.Set(param.AsString());
                                 }
                             }
                             
@@ -1210,7 +1208,7 @@ namespace cymeDex
                             var roomBoundingBox = candidateRoom.get_BoundingBox(null);
                             var toleranceBathmir = 0.2;
                             
-                            var baseBoardParam3 = candidateRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                            var roomNumberParam = candidateRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
 
                             if ((roomBoundingBox.Min.X - toleranceBathmir <= mirrorCentroid.X && roomBoundingBox.Min.Y - toleranceBathmir <= mirrorCentroid.Y) &&
                                 (roomBoundingBox.Max.X + toleranceBathmir >= mirrorCentroid.X && roomBoundingBox.Max.Y + toleranceBathmir >= mirrorCentroid.Y))
@@ -1219,26 +1217,25 @@ namespace cymeDex
                                 // own number.
                                 if (candidateRoom.Name.Contains("POWDER"))
                                 {
-                                    var tempTubCent = new List<Tuple<double, Autodesk.Revit.DB.Element>>();
-                                    foreach (var item11 in bathroomCentroids)
+                                    var bathroomDistances = new List<Tuple<double, Autodesk.Revit.DB.Element>>();
+                                    foreach (var bathroom in bathroomCentroids)
                                     {
-                                        var tubCent = item11.Item2;
-                                        var distance = mirrorCentroid.DistanceTo(tubCent);
-                                        tempTubCent.Add(new Tuple<double, Autodesk.Revit.DB.Element>(distance, item11.Item1));
+                                        var distance = mirrorCentroid.DistanceTo(bathroom.Item2);
+                                        bathroomDistances.Add(new Tuple<double, Autodesk.Revit.DB.Element>(distance, bathroom.Item1));
 
                                     }
-                                    tempTubCent = tempTubCent.OrderBy(x => x.Item1).ToList();
-                                    var closestBathroom = tempTubCent.FirstOrDefault()?.Item2;
-                                    if (baseBoardParam3 != null && baseBoardParam != null)
+                                    bathroomDistances = bathroomDistances.OrderBy(x => x.Item1).ToList();
+                                    var closestBathroom = bathroomDistances.FirstOrDefault()?.Item2;
+                                    if (roomNumberParam != null && countertopRoomNameParam != null)
                                     {
-                                        baseBoardParam.Set( baseBoardParam3.AsString());
+                                        countertopRoomNameParam.Set( roomNumberParam.AsString());
                                     }
                                 }
                                 else if (candidateRoom.Name.ToLower().Contains("bath"))
                                 {
-                                    if (baseBoardParam3 != null && baseBoardParam != null)
+                                    if (roomNumberParam != null && countertopRoomNameParam != null)
                                     {
-                                        baseBoardParam.Set(baseBoardParam3.AsString());
+                                        countertopRoomNameParam.Set(roomNumberParam.AsString());
                                     }
                                 }
                                 
@@ -1252,24 +1249,24 @@ namespace cymeDex
 
             
             // Floors whose name contains 'countertop' get an area and a room number.
-            var allDoorElements_KI = new FilteredElementCollector(doc)
+            var allFloorElements_KI = new FilteredElementCollector(doc)
                                         .OfCategory(BuiltInCategory.OST_Floors)
                                         .WhereElementIsNotElementType()
                                         .ToElements().ToList();
 
-            var filteredDoorElements_KI = allDoorElements_KI
+            var countertopFloors_KI = allFloorElements_KI
                             .Where(x => x.Name.ToLower().Contains("countertop")).ToList();
 
-            foreach (var item in filteredDoorElements_KI)
+            foreach (var item in countertopFloors_KI)
             {
-                var roomSolid = quariTorUtilities.getAcumSolidFromElement(item);
+                var countertopSolid = quariTorUtilities.getAcumSolidFromElement(item);
 
                 // Without a solid, nothing is written for this floor.
-                if (roomSolid == null)
+                if (countertopSolid == null)
                 {
                     continue;
                 }
-                foreach (Face face in roomSolid.Faces)
+                foreach (Face face in countertopSolid.Faces)
                 {
                     // Intenta convertir el Face a PlanarFace
                     PlanarFace planarFace = face as PlanarFace;
@@ -1314,10 +1311,10 @@ namespace cymeDex
                                                 // the parameter.
                                                 if (area > 1.5)
                                                 {
-                                                    var baseBoardParam2 = item.LookupParameter("Countertop Area");
-                                                    if (baseBoardParam2 != null)
+                                                    var countertopAreaParam = item.LookupParameter("Countertop Area");
+                                                    if (countertopAreaParam != null)
                                                     {
-                                                        baseBoardParam2.Set(area);
+                                                        countertopAreaParam.Set(area);
 
                                                     }
                                                 }
@@ -1333,13 +1330,13 @@ namespace cymeDex
 
                     }
                 }
-                var centroid = roomSolid.ComputeCentroid();
-                var baseBoardParam = item.LookupParameter("Countertop Room Name");
+                var centroid = countertopSolid.ComputeCentroid();
+                var countertopRoomNameParam = item.LookupParameter("Countertop Room Name");
                 // Every enclosed room is tested against each countertop, and a later room that also
                 // passes overwrites an earlier one.
                 foreach (var realRoom in spatialElements)
                 {
-                    var roomRoomNumber = realRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                    var roomNumberParam = realRoom.get_Parameter(BuiltInParameter.ROOM_NUMBER);
                     // A new calculator and room solid are built for every room and every
                     // countertop, so this step costs countertops × rooms geometry calculations.
                     var spatialElementCalculator = new SpatialElementGeometryCalculator(doc, options);
@@ -1348,7 +1345,7 @@ namespace cymeDex
                     Solid roomSolid2 = geometryResults.GetGeometry();
                     try
                     {
-                        var intersectionSolid = BooleanOperationsUtils.ExecuteBooleanOperation(roomSolid, roomSolid2, BooleanOperationsType.Intersect);
+                        var intersectionSolid = BooleanOperationsUtils.ExecuteBooleanOperation(countertopSolid, roomSolid2, BooleanOperationsType.Intersect);
                         if (intersectionSolid != null) 
                         {
                             // The countertop goes to a room holding at least 60% of its volume.
@@ -1356,11 +1353,11 @@ namespace cymeDex
                             // qualifies. Because 60% is more than half, at most one of several
                             // non-overlapping rooms can qualify. If none does, the parameter keeps
                             // its old value.
-                            if (intersectionSolid.Volume >= 0.6 * roomSolid.Volume)
+                            if (intersectionSolid.Volume >= 0.6 * countertopSolid.Volume)
                             {
-                                if (roomRoomNumber != null && baseBoardParam!= null)
+                                if (roomNumberParam != null && countertopRoomNameParam!= null)
                                 {
-                                    baseBoardParam.Set(roomRoomNumber.AsString());
+                                    countertopRoomNameParam.Set(roomNumberParam.AsString());
                                 }
                             }
                         }
@@ -1371,10 +1368,10 @@ namespace cymeDex
                     {
                         // If the Boolean throws, the countertop's centroid decides instead, and
                         // the room that contains it gets the number.
-                        var centroidcas = roomSolid.ComputeCentroid();
-                        if (quariTorUtilities.isElementInsideRoom(realRoom as Autodesk.Revit.DB.Architecture.Room, centroidcas)) 
+                        var countertopCentroid = countertopSolid.ComputeCentroid();
+                        if (quariTorUtilities.isElementInsideRoom(realRoom as Autodesk.Revit.DB.Architecture.Room, countertopCentroid)) 
                         {
-                            baseBoardParam.Set(roomRoomNumber.AsString());
+                            countertopRoomNameParam.Set(roomNumberParam.AsString());
 
                         }
 
@@ -1457,7 +1454,7 @@ namespace cymeDex
                                         // Verificar si la cara es planar
                                         if (wallFace is PlanarFace)
                                         {
-                                            var wallface = wallFace as PlanarFace;
+                                            var planarWallFace = wallFace as PlanarFace;
                                             if (!listOfAcceptedAreas2.Contains(new Tuple<ElementId, double>(wall.Id, wallFace.Area)))
                                                 {
                                                     var inserts = wall.FindInserts(true, false, true, true);
@@ -1481,7 +1478,7 @@ namespace cymeDex
                                                                 if (openning != null)
                                                                 {
                                                                     curveLoopTemp = quariTorUtilities.getCurveLoopFromOpennings(openning);
-                                                                    vt = wallface.FaceNormal;
+                                                                    vt = planarWallFace.FaceNormal;
                                                                 }
                                                             }
                                                             // An insert without a cutout loop, such as an embedded
@@ -1517,7 +1514,7 @@ namespace cymeDex
                                                     // A null baseboard solid is reported as a missing
                                                     // baseboard for this room and wall, and the face is
                                                     // marked as handled.
-                                                    var baseScirtingBoardSolid = quariTorUtilities.createSkirtingBoardSolidFromWall(wallface, roomSolid, baseboardHeight, offset);
+                                                    var baseScirtingBoardSolid = quariTorUtilities.createSkirtingBoardSolidFromWall(planarWallFace, roomSolid, baseboardHeight, offset);
                                                     if (baseScirtingBoardSolid == null)
                                                         {
                                                             results.Add(new Tuple<string, string>(roomNumber, wall.Id.ToString()));
@@ -1554,19 +1551,19 @@ namespace cymeDex
                                                             {
                                                                 foreach (var item in wallsplash)
                                                                 {
-                                                                    var inderBathCentroid = quariTorUtilities.getCentroidFromElement(item);
-                                                                    var inderBath = quariTorUtilities.isElementInsideRoom(spatialElement, inderBathCentroid);
-                                                                    if (inderBath)
+                                                                    var itemCentroid = quariTorUtilities.getCentroidFromElement(item);
+                                                                    var insideRoom = quariTorUtilities.isElementInsideRoom(spatialElement, itemCentroid);
+                                                                    if (insideRoom)
                                                                     {
                                                                         // Obtén el Solid del elemento
-                                                                        Solid familyInstanceSolid = quariTorUtilities.getSolidFromElement(item);
+                                                                        Solid itemSolid = quariTorUtilities.getSolidFromElement(item);
 
-                                                                        if (familyInstanceSolid == null)
+                                                                        if (itemSolid == null)
                                                                         {
                                                                             continue;
                                                                         }
                                                                         // Obtén las caras del Solid
-                                                                        FaceArray faces = familyInstanceSolid.Faces;
+                                                                        FaceArray faces = itemSolid.Faces;
                                                                         var ignorefaces = new List<Solid>();
                                                                         var facesToIgnore = new List<Solid>();
                                                                         foreach (Face face2 in faces)
@@ -1673,12 +1670,12 @@ namespace cymeDex
                                                             // Here showers need both 'shower' and 'tile' in the
                                                             // name ('surround' is not matched), and no room
                                                             // check is made.
-                                                            var bathShowerSolids = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
+                                                            var bathShowers = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance))
                                                                                .Cast<FamilyInstance>().Where(x => x.Name.ToLower().Contains("shower") &&
                                                                                                                   (x.Name.ToLower().Contains("tile") )).ToList();
-                                                            if (bathShowerSolids.Any())
+                                                            if (bathShowers.Any())
                                                             {
-                                                                foreach (var item in bathShowerSolids)
+                                                                foreach (var item in bathShowers)
                                                                 {
                                                                     var shower = quariTorUtilities.getSolidFromElement(item);
                                                                     if (shower == null)
@@ -1741,28 +1738,28 @@ namespace cymeDex
                                                         // 0.11 ft (offset × 1.1).
                                                         if (spatialElement.Name.ToLower().Contains("kitchen"))
                                                         {
-                                                            var wallsplash = new FilteredElementCollector(doc)
+                                                            var runUps = new FilteredElementCollector(doc)
                                                                        .OfCategory(BuiltInCategory.OST_EdgeSlab)
                                                                        .WhereElementIsNotElementType()
                                                                        .Where(x => x.Name.ToLower().Contains("run-up")).ToList();
 
-                                                            if (wallsplash.Any())
+                                                            if (runUps.Any())
                                                             {
-                                                                foreach (var item in wallsplash)
+                                                                foreach (var item in runUps)
                                                                 {
-                                                                    var inderBathCentroid = quariTorUtilities.getCentroidFromElement(item);
-                                                                    var inderBath = quariTorUtilities.isElementInsideRoom(spatialElement, inderBathCentroid);
-                                                                    if (inderBath)
+                                                                    var itemCentroid = quariTorUtilities.getCentroidFromElement(item);
+                                                                    var insideRoom = quariTorUtilities.isElementInsideRoom(spatialElement, itemCentroid);
+                                                                    if (insideRoom)
                                                                     {
                                                                         // Obtén el Solid del elemento
-                                                                        Solid familyInstanceSolid = quariTorUtilities.getSolidFromElement(item);
+                                                                        Solid itemSolid = quariTorUtilities.getSolidFromElement(item);
 
-                                                                        if (familyInstanceSolid == null)
+                                                                        if (itemSolid == null)
                                                                         {
                                                                             continue;
                                                                         }
                                                                         // Obtén las caras del Solid
-                                                                        FaceArray faces = familyInstanceSolid.Faces;
+                                                                        FaceArray faces = itemSolid.Faces;
                                                                         var ignorefaces = new List<Solid>();
                                                                         foreach (Face face2 in faces)
                                                                         {
@@ -1938,8 +1935,8 @@ namespace cymeDex
                     {
                         SpatialElementGeometryResults geometryResults = spatialElementCalculator3.CalculateSpatialElementGeometry(room);
 
-                        Solid billy = geometryResults.GetGeometry();
-                        foreach (Face face in billy.Faces)
+                        Solid roomSolid = geometryResults.GetGeometry();
+                        foreach (Face face in roomSolid.Faces)
                         {
                             IList<SpatialElementBoundarySubface> subfaceList = geometryResults.GetBoundaryFaceInfo(face);
                             foreach (SpatialElementBoundarySubface subface in subfaceList)
