@@ -42,31 +42,31 @@ namespace cymeDex
             
             #region form call
 
-            generalCUI force = new generalCUI();
-            force.ShowDialog();
-            if (force.DialogResult==false)
+            generalCUI form = new generalCUI();
+            form.ShowDialog();
+            if (form.DialogResult==false)
             {
                 return Result.Cancelled;
             }
             bool receiveGeneral=false; bool receiveFlooring=false; bool receiveLPack=false; bool receiveKitchen=false;
             bool receiveWallF=false;
-            if (force.gnrlMeasure.IsChecked == true)
+            if (form.gnrlMeasure.IsChecked == true)
             {
                 receiveGeneral=true;
             }
-            if (force.Flooring.IsChecked == true)
+            if (form.Flooring.IsChecked == true)
             {
                 receiveFlooring = true;
             }
-            if (force.LightPack.IsChecked == true)
+            if (form.LightPack.IsChecked == true)
             {
                 receiveLPack = true;
             }
-            if (force.Kitchen.IsChecked == true)
+            if (form.Kitchen.IsChecked == true)
             {
                 receiveKitchen = true;
             }
-            if (force.WallFinish.IsChecked == true)
+            if (form.WallFinish.IsChecked == true)
             {
                 receiveWallF = true;
             }
@@ -137,7 +137,7 @@ namespace cymeDex
                 #endregion general info 
 
                 #region wall finisg Info 
-                List<string> cabinetsMedium = new List<string>();
+                List<string> vaultedRooms = new List<string>();
                 string fridgeUpperCab = string.Empty;
                 string microwaveUpperCab = string.Empty;
                 string sinkUpperCab = string.Empty;
@@ -407,35 +407,35 @@ namespace cymeDex
                         {
                             if (quariTorUtilities.getStringAtCell(45, globalColumn2, excelWorksheet) != string.Empty)
                             {
-                                cabinetsMedium.Add(quariTorUtilities.getStringAtCell(45, globalColumn2,excelWorksheet));
+                                vaultedRooms.Add(quariTorUtilities.getStringAtCell(45, globalColumn2,excelWorksheet));
                             }
                         }
                         if (quariTorUtilities.getStringAtCell(46, globalColumn, excelWorksheet) == "Y")
                         {
                             if (quariTorUtilities.getStringAtCell(46, globalColumn2, excelWorksheet) != string.Empty)
                             {
-                                cabinetsMedium.Add(quariTorUtilities.getStringAtCell(46,globalColumn2, excelWorksheet));
+                                vaultedRooms.Add(quariTorUtilities.getStringAtCell(46,globalColumn2, excelWorksheet));
                             }
                         }
                         if (quariTorUtilities.getStringAtCell(47, globalColumn, excelWorksheet) == "Y")
                         {
                             if (quariTorUtilities.getStringAtCell(47, globalColumn2, excelWorksheet) != string.Empty)
                             {
-                                cabinetsMedium.Add(quariTorUtilities.getStringAtCell(47,globalColumn2, excelWorksheet));
+                                vaultedRooms.Add(quariTorUtilities.getStringAtCell(47,globalColumn2, excelWorksheet));
                             }
                         }
                         if (quariTorUtilities.getStringAtCell(48, globalColumn, excelWorksheet) == "Y")
                         {
                             if (quariTorUtilities.getStringAtCell(48, globalColumn2, excelWorksheet) != string.Empty)
                             {
-                                cabinetsMedium.Add(quariTorUtilities.getStringAtCell(48,globalColumn2, excelWorksheet));
+                                vaultedRooms.Add(quariTorUtilities.getStringAtCell(48,globalColumn2, excelWorksheet));
                             }
                         }
                         if (quariTorUtilities.getStringAtCell(49, globalColumn, excelWorksheet) == "Y")
                         {
                             if (quariTorUtilities.getStringAtCell(49, globalColumn2, excelWorksheet) != string.Empty)
                             {
-                                cabinetsMedium.Add(quariTorUtilities.getStringAtCell(49,globalColumn2, excelWorksheet));
+                                vaultedRooms.Add(quariTorUtilities.getStringAtCell(49,globalColumn2, excelWorksheet));
                             }
                         }
 
@@ -517,7 +517,7 @@ namespace cymeDex
                 spatialElemOptions.SpatialElementBoundaryLocation = SpatialElementBoundaryLocation.Finish;
                 // The fridge is found by either the instance name or the family name. The first
                 // match is used.
-                FamilyInstance refigerator = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_Casework).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Name == "Refrigerator 2" || x.Symbol.FamilyName == "FRIDGE").FirstOrDefault();
+                FamilyInstance refrigerator = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_Casework).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Name == "Refrigerator 2" || x.Symbol.FamilyName == "FRIDGE").FirstOrDefault();
 
                 #region general measures for ceilings 
                 if (receiveGeneral)
@@ -715,11 +715,11 @@ namespace cymeDex
                                             // ceiling per ceiling level.
                                             if (pFace.FaceNormal.Z >= 0.95)
                                             {
-                                                Parameter roomNum = room.get_Parameter(BuiltInParameter.ROOM_NAME);
+                                                Parameter roomNameParam = room.get_Parameter(BuiltInParameter.ROOM_NAME);
                                                 string roomString = string.Empty;
-                                                if (roomNum != null)
+                                                if (roomNameParam != null)
                                                 {
-                                                    roomString = roomNum.AsString();
+                                                    roomString = roomNameParam.AsString();
                                                 }
                                                 // Room names are normalised to the keys the sheet
                                                 // uses. CL 2–4 fold into CL 1, and unnumbered names
@@ -768,7 +768,7 @@ namespace cymeDex
                                                 // Rooms flagged in rows 45–49 get the vaulted
                                                 // compound ceiling at no offset. No other kitchen or
                                                 // bath rule is applied to them.
-                                                if (cabinetsMedium.Contains(roomString))
+                                                if (vaultedRooms.Contains(roomString))
                                                 {
 
                                                     Ceiling ceiling = quariTorUtilities.createCeiling(activeDocument, face, compoundCeilingVault, ceilLevel, 0);
@@ -818,13 +818,13 @@ namespace cymeDex
                                                                 // The new type copies the H12 soffit, and its first
                                                                 // core layer is resized to the difference in feet so
                                                                 // its thickness matches the drop.
-                                                                CeilingType duplecate = compoundCeilingSA12.Duplicate(newTypeName) as CeilingType;
-                                                                CompoundStructure duplicateCompoundStructure= duplecate.GetCompoundStructure();
+                                                                CeilingType duplicateCeilingType = compoundCeilingSA12.Duplicate(newTypeName) as CeilingType;
+                                                                CompoundStructure duplicateCompoundStructure= duplicateCeilingType.GetCompoundStructure();
                                                                 var structureLayerIndex = duplicateCompoundStructure.GetFirstCoreLayerIndex();
                                                                 heightDif = heightDif / 12.0;
                                                                 duplicateCompoundStructure.SetLayerWidth(structureLayerIndex,heightDif);
-                                                                duplecate.SetCompoundStructure(duplicateCompoundStructure);
-                                                                Ceiling ceiling = quariTorUtilities.createCeiling(activeDocument, face, duplecate, ceilLevel, -heightDif);
+                                                                duplicateCeilingType.SetCompoundStructure(duplicateCompoundStructure);
+                                                                Ceiling ceiling = quariTorUtilities.createCeiling(activeDocument, face, duplicateCeilingType, ceilLevel, -heightDif);
                                                                 sasCeilings.Add(new Tuple<string, Ceiling>(roomString, ceiling));
                                                                 ceilingsPerRoomDict[roomString] = ceiling;
 
@@ -837,7 +837,7 @@ namespace cymeDex
                                                     if (roomString == "1/2 BATH")
                                                     {
                                                         double ceilingH = double.Parse(generalCeilHeight);
-                                                        double firstBath2Ceil=0;
+                                                        double halfBath2Ceil=0;
                                                         if (bathHalfCeilHeight  == string.Empty)
                                                         {
 
@@ -848,9 +848,9 @@ namespace cymeDex
                                                             // Math.Abs makes the offset always downward, whether
                                                             // the bath height is above or below the general
                                                             // height. For example, 96 and 84 give −1 ft.
-                                                            firstBath2Ceil = -Math.Abs(ceilingH - halfBath)/12;
+                                                            halfBath2Ceil = -Math.Abs(ceilingH - halfBath)/12;
                                                         }
-                                                        Ceiling ceiling = quariTorUtilities.createCeiling(activeDocument, face, basicCeiling, ceilLevel, firstBath2Ceil);
+                                                        Ceiling ceiling = quariTorUtilities.createCeiling(activeDocument, face, basicCeiling, ceilLevel, halfBath2Ceil);
                                                         sasCeilings.Add(new Tuple<string, Ceiling>(roomString, ceiling));
                                                         ceilingsPerRoomDict[roomString] = ceiling;
                                                     }
@@ -926,14 +926,14 @@ namespace cymeDex
 
                     // A modelled fridge is required whenever general measures run, even if the
                     // sheet leaves fridge sizes empty.
-                    if (refigerator == null)
+                    if (refrigerator == null)
                     {
                         TaskDialog.Show("TBR-05", "There is no fridge in the kitchen");
                         t.RollBack();
                         return Result.Failed;
 
                     }
-                    if (refigerator != null)
+                    if (refrigerator != null)
                     {
                         #region constrain fridge heigths  
 
@@ -942,7 +942,7 @@ namespace cymeDex
                             if (System.Text.RegularExpressions.Regex.IsMatch(fridgeHeight, @"^\d+$"))
                             {
                                 //entrada es entero
-                                Parameter heightCasework = refigerator.LookupParameter("Height O/A");
+                                Parameter heightCasework = refrigerator.LookupParameter("Height O/A");
                                 if (heightCasework != null)
                                 {
                                     // "Height O/A" and "Width O/A" are set only when the sheet
@@ -963,7 +963,7 @@ namespace cymeDex
                             if (System.Text.RegularExpressions.Regex.IsMatch(fridgeWidth, @"^\d+$"))
                             {
                                 //entrada es entero
-                                Parameter widthCasework = refigerator.LookupParameter("Width O/A");
+                                Parameter widthCasework = refrigerator.LookupParameter("Width O/A");
                                 if (widthCasework != null)
                                 {
                                     widthCasework.Set(double.Parse(fridgeWidth)/12);
@@ -989,15 +989,15 @@ namespace cymeDex
                 
                 #region lighting knots
 
-                StringBuilder missingLightMessage = new StringBuilder();
+                StringBuilder vaultedCeilingMessage = new StringBuilder();
                 // Vaulted rooms are listed in the final notice because they receive a vaulted
                 // ceiling type.
-                if (cabinetsMedium.Any())
+                if (vaultedRooms.Any())
                 {
-                    missingLightMessage.AppendLine("Exist vaulted ceilings over the following room spaces:");
-                    foreach (string space in cabinetsMedium)
+                    vaultedCeilingMessage.AppendLine("Exist vaulted ceilings over the following room spaces:");
+                    foreach (string roomName in vaultedRooms)
                     {
-                        missingLightMessage.AppendLine(space);
+                        vaultedCeilingMessage.AppendLine(roomName);
                     }
                 }
 
@@ -1020,10 +1020,10 @@ namespace cymeDex
                         }
                         Level cLevel = ceilingsLevels[i];
                         i++;
-                        foreach (SpatialElement spaceDoor in spaces)
+                        foreach (SpatialElement space in spaces)
                         {
                             SpatialElementGeometryCalculator geomCalculator = new SpatialElementGeometryCalculator(activeDocument, spatialElemOptions);
-                            Autodesk.Revit.DB.Architecture.Room room = spaceDoor as Autodesk.Revit.DB.Architecture.Room;
+                            Autodesk.Revit.DB.Architecture.Room room = space as Autodesk.Revit.DB.Architecture.Room;
                             if (room != null)
                             {
                                 SpatialElementGeometryResults geomResults = geomCalculator.CalculateSpatialElementGeometry(room);
@@ -1035,11 +1035,11 @@ namespace cymeDex
                                 {
                                     continue;
                                 }
-                                Parameter roomNum = room.get_Parameter(BuiltInParameter.ROOM_NAME);
+                                Parameter roomNameParam = room.get_Parameter(BuiltInParameter.ROOM_NAME);
                                 string roomString = null;
-                                if (roomNum != null)
+                                if (roomNameParam != null)
                                 {
-                                    roomString = roomNum.AsString();
+                                    roomString = roomNameParam.AsString();
                                 }
                                 if (roomString == "CL 2" || roomString == "CL 3" || roomString == "CL 4" )
                                 {
@@ -1564,11 +1564,11 @@ namespace cymeDex
                             return Result.Failed;
                         }
                     }
-                    FamilyInstance fridge = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("Fridge Cabinet")).FirstOrDefault();
+                    FamilyInstance fridgeCabinet = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("Fridge Cabinet")).FirstOrDefault();
                     List<FamilyInstance> wallCabinets = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(x => x.Symbol.FamilyName.Contains("Wall Cabinet - Double Doors")).ToList();
                     
 
-                    if (refigerator == null)
+                    if (refrigerator == null)
                     {
                         TaskDialog.Show("TBR-05", "There is no fridge in the kitchen");
                         t.RollBack();
@@ -1578,17 +1578,17 @@ namespace cymeDex
 
                         if (fridgeUpperCab != string.Empty)
                         { 
-                            if (fridge != null)
+                            if (fridgeCabinet != null)
                             {
                                 // Characters 3–4 of a cabinet type name are read as its height in
                                 // inches, and characters 1–2 as its width. This matches the
                                 // generated names "W{width}{height}…", where "W3012(EH)" means 30
                                 // in wide and 12 in high.
-                                if (fridge.Name.Substring(3, 2) == fridgeUpperCab){
+                                if (fridgeCabinet.Name.Substring(3, 2) == fridgeUpperCab){
                                           
                                 }else{
                                    
-                                    Parameter fridgeCabWidthParam = fridge.Symbol.LookupParameter("Shared Width");
+                                    Parameter fridgeCabWidthParam = fridgeCabinet.Symbol.LookupParameter("Shared Width");
                                     string widthfridgeCab = string.Empty;
                                     if (fridgeCabWidthParam != null)
                                     {
@@ -1604,34 +1604,34 @@ namespace cymeDex
                                         foreach (FamilySymbol type in wallCabinetTypes)
                                         {
                                             if (type.Name.Substring(3, 2) == fridgeUpperCab && type.Name.Substring(1, 2) == widthfridgeCab){
-                                                fridge.ChangeTypeId(type.Id);
+                                                fridgeCabinet.ChangeTypeId(type.Id);
                                                 break;
                                             }
                                         }
                                     }else{
 
-                                        Parameter paramChecker = fridge.Symbol.LookupParameter("Shared Width");
-                                        Parameter secondTroubleMkaer = fridge.Symbol.LookupParameter("Shared Depth");
-                                        if (paramChecker != null && secondTroubleMkaer !=null) 
+                                        Parameter paramChecker = fridgeCabinet.Symbol.LookupParameter("Shared Width");
+                                        Parameter depthParam = fridgeCabinet.Symbol.LookupParameter("Shared Depth");
+                                        if (paramChecker != null && depthParam !=null) 
                                         {
                                             string cabWidth = (paramChecker.AsDouble()*12).ToString();
-                                            string cabDepth = (secondTroubleMkaer.AsDouble() * 12).ToString();
+                                            string cabDepth = (depthParam.AsDouble() * 12).ToString();
                                             // For a new type, height, width and depth are built
                                             // into the name, which is also copied to "CASK SKU
                                             // Number". The height is set in feet before the
                                             // instance switches to the new type.
                                             string newElementName = $"W{cabWidth}{fridgeUpperCab}{cabDepth}(EH)";
-                                            ElementType createNew = fridge.Symbol.Duplicate(newElementName);
+                                            ElementType createNew = fridgeCabinet.Symbol.Duplicate(newElementName);
                                             Parameter paramChecker2 = createNew.LookupParameter("Shared Height");
                                             if (paramChecker2 != null)
                                             {
-                                                double navaird = double.Parse(fridgeUpperCab);
-                                                paramChecker2.Set(navaird/12);
+                                                double cabinetHeight = double.Parse(fridgeUpperCab);
+                                                paramChecker2.Set(cabinetHeight/12);
                                             }
                                             // Regenerating applies the new type's height before
                                             // the instance is moved onto it.
                                             activeDocument.Regenerate();
-                                            fridge.ChangeTypeId(createNew.Id);
+                                            fridgeCabinet.ChangeTypeId(createNew.Id);
                                             Parameter paramChecker3 = createNew.LookupParameter("CASK SKU Number");
                                             if (paramChecker3 != null)
                                             {
@@ -1646,7 +1646,7 @@ namespace cymeDex
                             else if (wallCabinets.Any())
                             {
                                 //assume fridge here 
-                                LocationPoint fridgeLocPoint = refigerator.Location as LocationPoint;
+                                LocationPoint fridgeLocPoint = refrigerator.Location as LocationPoint;
                                 XYZ fridgeSimPoint = null;
                                 if (fridgeLocPoint != null)
                                 {
@@ -1656,10 +1656,10 @@ namespace cymeDex
                                 List<Tuple<double, FamilyInstance>> cabinetDistance = new List<Tuple<double, FamilyInstance>>();
                                 foreach (FamilyInstance cabinet in wallCabinets)
                                 {
-                                    LocationPoint refridgeloLocPoint = cabinet.Location as LocationPoint;
-                                    if (refridgeloLocPoint != null)
+                                    LocationPoint cabinetLocPoint = cabinet.Location as LocationPoint;
+                                    if (cabinetLocPoint != null)
                                     {
-                                        XYZ cabinetSimPoint = new XYZ(refridgeloLocPoint.Point.X, refridgeloLocPoint.Point.Y, 0);
+                                        XYZ cabinetSimPoint = new XYZ(cabinetLocPoint.Point.X, cabinetLocPoint.Point.Y, 0);
                                         cabinetDistance.Add(new Tuple<double, FamilyInstance>(fridgeSimPoint.DistanceTo(cabinetSimPoint), cabinet));
                                     }
                                 }
@@ -1711,8 +1711,8 @@ namespace cymeDex
                                                 Parameter paramChecker2 = createNew.LookupParameter("Height");
                                                 if (paramChecker2 != null)
                                                 {
-                                                    double navaird = double.Parse(fridgeUpperCab);
-                                                    paramChecker2.Set(navaird / 12);
+                                                    double cabinetHeight = double.Parse(fridgeUpperCab);
+                                                    paramChecker2.Set(cabinetHeight / 12);
                                                 }
                                                 activeDocument.Regenerate();
                                                 closeCabinet.ChangeTypeId(createNew.Id);
@@ -1821,8 +1821,8 @@ namespace cymeDex
                                                     Parameter paramChecker2 = createNew.LookupParameter("Height");
                                                     if (paramChecker2 != null)
                                                     {
-                                                        double navaird = double.Parse(microwaveUpperCab);
-                                                        paramChecker2.Set(navaird / 12);
+                                                        double cabinetHeight = double.Parse(microwaveUpperCab);
+                                                        paramChecker2.Set(cabinetHeight / 12);
                                                     }
                                                     activeDocument.Regenerate();
                                                     closeCabinet.ChangeTypeId(createNew.Id);
@@ -1851,21 +1851,21 @@ namespace cymeDex
                             {
                                 if (wallCabinets.Any())
                                 {
-                                    LocationPoint microloLocPoint = rangeHood.Location as LocationPoint;
-                                    XYZ microSimPoint = null;
-                                    if (microloLocPoint != null)
+                                    LocationPoint rangeHoodLocPoint = rangeHood.Location as LocationPoint;
+                                    XYZ rangeHoodSimPoint = null;
+                                    if (rangeHoodLocPoint != null)
                                     {
-                                        microSimPoint = new XYZ(microloLocPoint.Point.X, microloLocPoint.Point.Y, 0);
+                                        rangeHoodSimPoint = new XYZ(rangeHoodLocPoint.Point.X, rangeHoodLocPoint.Point.Y, 0);
                                     }
 
                                     List<Tuple<double, FamilyInstance>> cabinetDistance = new List<Tuple<double, FamilyInstance>>();
                                     foreach (FamilyInstance cabinet in wallCabinets)
                                     {
                                         LocationPoint loLocPoint = cabinet.Location as LocationPoint;
-                                        if (loLocPoint != null && microSimPoint != null)
+                                        if (loLocPoint != null && rangeHoodSimPoint != null)
                                         {
                                             XYZ cabinetSimPoint = new XYZ(loLocPoint.Point.X, loLocPoint.Point.Y, 0);
-                                            cabinetDistance.Add(new Tuple<double, FamilyInstance>(microSimPoint.DistanceTo(cabinetSimPoint), cabinet));
+                                            cabinetDistance.Add(new Tuple<double, FamilyInstance>(rangeHoodSimPoint.DistanceTo(cabinetSimPoint), cabinet));
                                         }
                                     }
                                     cabinetDistance = cabinetDistance.OrderBy(x => x.Item1).ToList();
@@ -1910,8 +1910,8 @@ namespace cymeDex
                                                     Parameter paramChecker2 = createNew.LookupParameter("Height");
                                                     if (paramChecker2 != null)
                                                     {
-                                                        double navaird = double.Parse(microwaveUpperCab);
-                                                        paramChecker2.Set(navaird / 12);
+                                                        double cabinetHeight = double.Parse(microwaveUpperCab);
+                                                        paramChecker2.Set(cabinetHeight / 12);
                                                     }
                                                     activeDocument.Regenerate();
                                                     closeCabinet.ChangeTypeId(createNew.Id);
@@ -2022,8 +2022,8 @@ namespace cymeDex
                                                     Parameter paramChecker2 = createNew.LookupParameter("Height");
                                                     if (paramChecker2 != null)
                                                     {
-                                                        double navaird = double.Parse(sinkUpperCab);
-                                                        paramChecker2.Set(navaird / 12);
+                                                        double cabinetHeight = double.Parse(sinkUpperCab);
+                                                        paramChecker2.Set(cabinetHeight / 12);
                                                     }
                                                     activeDocument.Regenerate();
                                                     closeCabinet.ChangeTypeId(createNew.Id);
@@ -2069,10 +2069,10 @@ namespace cymeDex
                         Autodesk.Revit.DB.Architecture.Room room = space as Autodesk.Revit.DB.Architecture.Room;
                         if (room != null)
                         {
-                            Parameter roomNum = room.get_Parameter(BuiltInParameter.ROOM_NAME);
-                            if (roomNum != null)
+                            Parameter roomNameParam = room.get_Parameter(BuiltInParameter.ROOM_NAME);
+                            if (roomNameParam != null)
                             {
-                                string roomString = roomNum.AsString();
+                                string roomString = roomNameParam.AsString();
 
                                 if (roomString == "BATH 1" || roomString == "BATH 2" || roomString == "BATH 3")
                                 {
@@ -2158,10 +2158,10 @@ namespace cymeDex
                                             // becomes the first tub type.
                                             if (bathTubWallFinishes[index] != string.Empty || bathTubFinishDepths[index] != string.Empty || bathTubFinishHeights[index] != string.Empty ||  bathTubFinishWidths[index] != string.Empty)
                                             {
-                                                FamilySymbol finalShowerFamily = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_PlumbingFixtures).WhereElementIsElementType().Cast<FamilySymbol>().Where(x => x.FamilyName == "TB-PLUM-Tub").FirstOrDefault();
-                                                if (finalShowerFamily != null)
+                                                FamilySymbol finalTubFamily = new FilteredElementCollector(activeDocument).OfCategory(BuiltInCategory.OST_PlumbingFixtures).WhereElementIsElementType().Cast<FamilySymbol>().Where(x => x.FamilyName == "TB-PLUM-Tub").FirstOrDefault();
+                                                if (finalTubFamily != null)
                                                 {
-                                                    showerTub.ChangeTypeId(finalShowerFamily.Id);
+                                                    showerTub.ChangeTypeId(finalTubFamily.Id);
                                                     bathTub = activeDocument.GetElement(showerTub.Id) as FamilyInstance;
                                                 }
                                             }
@@ -2336,19 +2336,19 @@ namespace cymeDex
 
                                         if (showerDoors[index] != string.Empty)
                                         {
-                                            Parameter shower = showerTub.LookupParameter("Shower Door");
+                                            Parameter showerDoor = showerTub.LookupParameter("Shower Door");
                                             if (showerDoors[index] == "Y")
                                             {
-                                                if (shower != null)
+                                                if (showerDoor != null)
                                                 {
-                                                    shower.Set(1);
+                                                    showerDoor.Set(1);
                                                 }
                                             }
                                             else if (showerDoors[index] == "N")
                                             {
-                                                if (shower != null)
+                                                if (showerDoor != null)
                                                 {
-                                                    shower.Set(0);
+                                                    showerDoor.Set(0);
                                                 }
                                             }
                                         }
@@ -2367,17 +2367,17 @@ namespace cymeDex
 
                 // The notices are shown together before commit and are informational only. None of
                 // them stop the run.
-                if (warningMessage.Length !=0 || missingLightMessage.Length !=0 || noUpperCabinetsMessage.Length != 0)
+                if (warningMessage.Length !=0 || vaultedCeilingMessage.Length !=0 || noUpperCabinetsMessage.Length != 0)
                 {
                     StringBuilder message1 = new StringBuilder();
                     if (noUpperCabinetsMessage.Length != 0)
                     {
-                        TaskDialog.Show("TB-Notifications", warningMessage + "\n"+ missingLightMessage +"\nThere are no upper cabinets above: \n" +noUpperCabinetsMessage);
+                        TaskDialog.Show("TB-Notifications", warningMessage + "\n"+ vaultedCeilingMessage +"\nThere are no upper cabinets above: \n" +noUpperCabinetsMessage);
 
                     }
                     else
                     {
-                        TaskDialog.Show("TB-Notifications", warningMessage + "\n" + missingLightMessage + "\n");
+                        TaskDialog.Show("TB-Notifications", warningMessage + "\n" + vaultedCeilingMessage + "\n");
                     }
                 }
 
