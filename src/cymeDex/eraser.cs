@@ -19,7 +19,7 @@ namespace cymeDex
     {
         
         /// <summary>
-        /// Resets the takeoff values held on the active view, on the first floor in that view, and
+        /// Resets the takeoff values held on the active view, on the first title block in that view, and
         /// on checkbox family instances in that view. It always returns Succeeded and ignores
         /// message and elements.
         /// </summary>
@@ -144,64 +144,64 @@ namespace cymeDex
             
             // Only the first title block in the view is used for the B/B1/B2, appliance and
             // finish values. Other title blocks in the view are left unchanged.
-            Element flooringType = ( new FilteredElementCollector(doc, v.Id).OfCategory(BuiltInCategory.OST_TitleBlocks)
+            Element titleBlock = ( new FilteredElementCollector(doc, v.Id).OfCategory(BuiltInCategory.OST_TitleBlocks)
                     .WhereElementIsNotElementType().FirstElement());
 
             // Everything from here to the Commit sits inside this check, including the view
             // parameters. If the view has no title block, none of those view values are reset either,
             // and only the checkboxes change.
-            if (flooringType != null)
+            if (titleBlock != null)
             {
                 // The suffixes "", "1" and "2" (or B, B1, B2) mark the first, second and third
                 // bath. Each trio is reset together below.
-                Parameter floorBath1 = flooringType.LookupParameter("Mirror Glued B"); 
-                Parameter floorBath2 = flooringType.LookupParameter("Mirror Glued B1"); 
-                Parameter floorBath3 = flooringType.LookupParameter("Mirror Glued B2");
-                Parameter floorBath4 = flooringType.LookupParameter("Bath Fan B");
-                Parameter floorBath5 = flooringType.LookupParameter("Bath Fan B1");
-                Parameter floorBath6 = flooringType.LookupParameter("Bath Fan B2");
-                Parameter floorBath7 = flooringType.LookupParameter("Med. Cab. Recessed B"); 
-                Parameter floorBath8 = flooringType.LookupParameter("Med. Cab. Recessed B1"); 
-                Parameter floorBath9 = flooringType.LookupParameter("Med. Cab. Recessed B2");
-                Parameter floorBath10 = flooringType.LookupParameter("Med. Cab. Surf. Mount. B"); 
-                Parameter floorBath11 = flooringType.LookupParameter("Med. Cab. Surf. Mount. B1"); 
-                Parameter floorBath12 = flooringType.LookupParameter("Med. Cab. Surf. Mount. B2");
-                Parameter floorBath13 = flooringType.LookupParameter("Standard Tub B");
-                Parameter floorBath14 = flooringType.LookupParameter("Standard Tub B1");
-                Parameter floorBath15 = flooringType.LookupParameter("Standard Tub B2");
-                Parameter floorBath16 = flooringType.LookupParameter("Garden Tub B"); 
-                Parameter floorBath17 = flooringType.LookupParameter("Garden Tub B1"); 
-                Parameter floorBath18 = flooringType.LookupParameter("Garden Tub B2");
-                Parameter floorBath19 = flooringType.LookupParameter("Bath Surround B");
-                Parameter floorBath20 = flooringType.LookupParameter("Bath Surround B1");
-                Parameter floorBath21 = flooringType.LookupParameter("Bath Surround B2");
-                Parameter floorBath22 = flooringType.LookupParameter("Shower Surround B");
-                Parameter floorBath23 = flooringType.LookupParameter("Shower Surround B1");
-                Parameter floorBath24 = flooringType.LookupParameter("Shower Surround B2");
-                Parameter floorBath25 = flooringType.LookupParameter("Shower Door B");
-                Parameter floorBath26 = flooringType.LookupParameter("Shower Door B1");
-                Parameter floorBath27 = flooringType.LookupParameter("Shower Door B2");
-                Parameter appVentHood = flooringType.LookupParameter("Vent Hood");
-                Parameter appMicro = flooringType.LookupParameter("Microwave"); 
-                Parameter appGarb = flooringType.LookupParameter("Garbage Disposal"); 
-                Parameter appGasRange = flooringType.LookupParameter("Gas Range");
-                Parameter kitchengeneral1 = flooringType.LookupParameter("Soffit Above Entire Kitchen"); 
-                Parameter kitchengeneral2 = flooringType.LookupParameter("Soffit Above Cabinets Only"); 
-                Parameter kitchengeneral3 = flooringType.LookupParameter("Raised Ceiling in Kitchen"); 
-                Parameter kitchengeneral4 = flooringType.LookupParameter("Air Gap");
-                Parameter ww_fireplace = flooringType.LookupParameter("Fireplace"); 
-                Parameter ww_wall = flooringType.LookupParameter("Textured Walls"); 
-                Parameter ww_ceiling = flooringType.LookupParameter("Textured Ceiling"); 
-                Parameter ww_popcorn = flooringType.LookupParameter("Pop Corn Ceiling");
-                Parameter ww_raised = flooringType.LookupParameter("Vaulted Ceiling");
-                Parameter ww_sideBySide = flooringType.LookupParameter("Side by Side");
-                Parameter ww_staked = flooringType.LookupParameter("WD Staked");
-                Parameter ww_smart = flooringType.LookupParameter("Smart");
-                Parameter ww_hvacThermo = flooringType.LookupParameter("Thermostat Programmable");
-                Parameter ww_baseboard = flooringType.LookupParameter("Baseboard"); 
-                Parameter ww_lac = flooringType.LookupParameter("genDina1Box"); 
-                Parameter ww_ovenBox = flooringType.LookupParameter("genDina2Box"); 
-                Parameter ww_sign = flooringType.LookupParameter("Warning Sign");
+                Parameter fixtureBath1 = titleBlock.LookupParameter("Mirror Glued B"); 
+                Parameter fixtureBath2 = titleBlock.LookupParameter("Mirror Glued B1"); 
+                Parameter fixtureBath3 = titleBlock.LookupParameter("Mirror Glued B2");
+                Parameter fixtureBath4 = titleBlock.LookupParameter("Bath Fan B");
+                Parameter fixtureBath5 = titleBlock.LookupParameter("Bath Fan B1");
+                Parameter fixtureBath6 = titleBlock.LookupParameter("Bath Fan B2");
+                Parameter fixtureBath7 = titleBlock.LookupParameter("Med. Cab. Recessed B"); 
+                Parameter fixtureBath8 = titleBlock.LookupParameter("Med. Cab. Recessed B1"); 
+                Parameter fixtureBath9 = titleBlock.LookupParameter("Med. Cab. Recessed B2");
+                Parameter fixtureBath10 = titleBlock.LookupParameter("Med. Cab. Surf. Mount. B"); 
+                Parameter fixtureBath11 = titleBlock.LookupParameter("Med. Cab. Surf. Mount. B1"); 
+                Parameter fixtureBath12 = titleBlock.LookupParameter("Med. Cab. Surf. Mount. B2");
+                Parameter fixtureBath13 = titleBlock.LookupParameter("Standard Tub B");
+                Parameter fixtureBath14 = titleBlock.LookupParameter("Standard Tub B1");
+                Parameter fixtureBath15 = titleBlock.LookupParameter("Standard Tub B2");
+                Parameter fixtureBath16 = titleBlock.LookupParameter("Garden Tub B"); 
+                Parameter fixtureBath17 = titleBlock.LookupParameter("Garden Tub B1"); 
+                Parameter fixtureBath18 = titleBlock.LookupParameter("Garden Tub B2");
+                Parameter fixtureBath19 = titleBlock.LookupParameter("Bath Surround B");
+                Parameter fixtureBath20 = titleBlock.LookupParameter("Bath Surround B1");
+                Parameter fixtureBath21 = titleBlock.LookupParameter("Bath Surround B2");
+                Parameter fixtureBath22 = titleBlock.LookupParameter("Shower Surround B");
+                Parameter fixtureBath23 = titleBlock.LookupParameter("Shower Surround B1");
+                Parameter fixtureBath24 = titleBlock.LookupParameter("Shower Surround B2");
+                Parameter fixtureBath25 = titleBlock.LookupParameter("Shower Door B");
+                Parameter fixtureBath26 = titleBlock.LookupParameter("Shower Door B1");
+                Parameter fixtureBath27 = titleBlock.LookupParameter("Shower Door B2");
+                Parameter appVentHood = titleBlock.LookupParameter("Vent Hood");
+                Parameter appMicro = titleBlock.LookupParameter("Microwave"); 
+                Parameter appGarb = titleBlock.LookupParameter("Garbage Disposal"); 
+                Parameter appGasRange = titleBlock.LookupParameter("Gas Range");
+                Parameter kitchengeneral1 = titleBlock.LookupParameter("Soffit Above Entire Kitchen"); 
+                Parameter kitchengeneral2 = titleBlock.LookupParameter("Soffit Above Cabinets Only"); 
+                Parameter kitchengeneral3 = titleBlock.LookupParameter("Raised Ceiling in Kitchen"); 
+                Parameter kitchengeneral4 = titleBlock.LookupParameter("Air Gap");
+                Parameter ww_fireplace = titleBlock.LookupParameter("Fireplace"); 
+                Parameter ww_wall = titleBlock.LookupParameter("Textured Walls"); 
+                Parameter ww_ceiling = titleBlock.LookupParameter("Textured Ceiling"); 
+                Parameter ww_popcorn = titleBlock.LookupParameter("Pop Corn Ceiling");
+                Parameter ww_raised = titleBlock.LookupParameter("Vaulted Ceiling");
+                Parameter ww_sideBySide = titleBlock.LookupParameter("Side by Side");
+                Parameter ww_staked = titleBlock.LookupParameter("WD Staked");
+                Parameter ww_smart = titleBlock.LookupParameter("Smart");
+                Parameter ww_hvacThermo = titleBlock.LookupParameter("Thermostat Programmable");
+                Parameter ww_baseboard = titleBlock.LookupParameter("Baseboard"); 
+                Parameter ww_dynamicBox1 = titleBlock.LookupParameter("genDina1Box"); 
+                Parameter ww_dynamicBox2 = titleBlock.LookupParameter("genDina2Box"); 
+                Parameter ww_sign = titleBlock.LookupParameter("Warning Sign");
 
                 // BATH #3 LOGIC
                 if (electricalOutletBath2 != null && electricalOutletBath3 != null && electricalOutletBath1 != null)
@@ -270,69 +270,69 @@ namespace cymeDex
                 }
                 // END BATH #3 LOGIC
 
-                // BATH #3 FLOORING TYPE LOGIC
-                if (floorBath2 != null && floorBath3 != null && floorBath1 != null)
+                // BATH #3 TITLE BLOCK LOGIC
+                if (fixtureBath2 != null && fixtureBath3 != null && fixtureBath1 != null)
                 {
-                    // Floor bath values are integers or yes/no values, so they are reset with 0.
-                    floorBath1.Set(0);
-                    floorBath2.Set(0);
-                    floorBath3.Set(0);
+                    // Fixture bath values are integers or yes/no values, so they are reset with 0.
+                    fixtureBath1.Set(0);
+                    fixtureBath2.Set(0);
+                    fixtureBath3.Set(0);
                 }
 
-                if (floorBath5 != null && floorBath6 != null && floorBath4 != null)
+                if (fixtureBath5 != null && fixtureBath6 != null && fixtureBath4 != null)
                 {
-                    floorBath4.Set(0);
-                    floorBath5.Set(0);
-                    floorBath6.Set(0);
+                    fixtureBath4.Set(0);
+                    fixtureBath5.Set(0);
+                    fixtureBath6.Set(0);
                 }
 
-                if (floorBath8 != null && floorBath9 != null && floorBath7 != null)
+                if (fixtureBath8 != null && fixtureBath9 != null && fixtureBath7 != null)
                 {
-                    floorBath7.Set(0);
-                    floorBath8.Set(0);
-                    floorBath9.Set(0);
+                    fixtureBath7.Set(0);
+                    fixtureBath8.Set(0);
+                    fixtureBath9.Set(0);
                 }
 
-                if (floorBath11 != null && floorBath12 != null && floorBath10 != null)
+                if (fixtureBath11 != null && fixtureBath12 != null && fixtureBath10 != null)
                 {
-                    floorBath10.Set(0);
-                    floorBath11.Set(0);
-                    floorBath12.Set(0);
+                    fixtureBath10.Set(0);
+                    fixtureBath11.Set(0);
+                    fixtureBath12.Set(0);
                 }
 
-                if (floorBath14 != null && floorBath15 != null && floorBath13 != null)
+                if (fixtureBath14 != null && fixtureBath15 != null && fixtureBath13 != null)
                 {
-                    floorBath13.Set(0);
-                    floorBath14.Set(0);
-                    floorBath15.Set(0);
+                    fixtureBath13.Set(0);
+                    fixtureBath14.Set(0);
+                    fixtureBath15.Set(0);
                 }
 
-                if (floorBath17 != null && floorBath18 != null && floorBath16 != null)
+                if (fixtureBath17 != null && fixtureBath18 != null && fixtureBath16 != null)
                 {
-                    floorBath16.Set(0);
-                    floorBath17.Set(0);
-                    floorBath18.Set(0);
+                    fixtureBath16.Set(0);
+                    fixtureBath17.Set(0);
+                    fixtureBath18.Set(0);
                 }
 
-                if (floorBath20 != null && floorBath21 != null && floorBath19 != null)
+                if (fixtureBath20 != null && fixtureBath21 != null && fixtureBath19 != null)
                 {
-                    floorBath19.Set(0);
-                    floorBath20.Set(0);
-                    floorBath21.Set(0);
+                    fixtureBath19.Set(0);
+                    fixtureBath20.Set(0);
+                    fixtureBath21.Set(0);
                 }
 
-                if (floorBath23 != null && floorBath24 != null && floorBath22 != null)
+                if (fixtureBath23 != null && fixtureBath24 != null && fixtureBath22 != null)
                 {
-                    floorBath22.Set(0);
-                    floorBath23.Set(0);
-                    floorBath24.Set(0);
+                    fixtureBath22.Set(0);
+                    fixtureBath23.Set(0);
+                    fixtureBath24.Set(0);
                 }
 
-                if (floorBath26 != null && floorBath27 != null && floorBath25 != null)
+                if (fixtureBath26 != null && fixtureBath27 != null && fixtureBath25 != null)
                 {
-                    floorBath25.Set(0);
-                    floorBath26.Set(0);
-                    floorBath27.Set(0);
+                    fixtureBath25.Set(0);
+                    fixtureBath26.Set(0);
+                    fixtureBath27.Set(0);
                 }
 
                 // Refrigerator size and soffit drop are text values, cleared with "". They are
@@ -416,7 +416,7 @@ namespace cymeDex
                 }
 
                 // generalDina1 and generalDina2 live on the view as text. The genDina1Box and
-                // genDina2Box flags live on the floor and are reset separately in the ww_baseboard
+                // genDina2Box flags live on the title block and are reset separately in the ww_baseboard
                 // group.
                 if (generalDina1 != null && generalDina2 != null)
                 {
@@ -444,11 +444,11 @@ namespace cymeDex
                     ww_hvacThermo.Set(0);
                 }
 
-                if (ww_baseboard != null && ww_lac != null && ww_ovenBox != null)
+                if (ww_baseboard != null && ww_dynamicBox1 != null && ww_dynamicBox2 != null)
                 {
                     ww_baseboard.Set(0);
-                    ww_lac.Set(0);
-                    ww_ovenBox.Set(0);
+                    ww_dynamicBox1.Set(0);
+                    ww_dynamicBox2.Set(0);
                 }
 
                 // Warning Sign is checked alone, so it is reset even when other finish groups are

@@ -59,10 +59,10 @@ namespace cymeDex
             #region TITLE BLOCK CHECK
 
             // deleting old titleBlock if exist
-            List<Element> wallItem = new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(FamilyInstance)).Where(x => x.Category.Name == "Title Blocks").ToList();
-            if (wallItem.Any<Element>())
+            List<Element> oldTitleBlocks = new FilteredElementCollector(doc, doc.ActiveView.Id).OfClass(typeof(FamilyInstance)).Where(x => x.Category.Name == "Title Blocks").ToList();
+            if (oldTitleBlocks.Any<Element>())
             {
-                foreach (Element fInst in wallItem)
+                foreach (Element fInst in oldTitleBlocks)
                 {
                     doc.Delete(fInst.Id);
                 }
@@ -546,18 +546,18 @@ namespace cymeDex
                 #endregion
                 #region Excel checkboxes
 
-                bool FlagFor3levels = false;
+                bool flagForThirdBath = false;
 
                 // setting the input source, checking if it's nor null and loading normal query from there
 
-                var xlPath = new OpenFileDialog
+                var fileDialog = new OpenFileDialog
                 {
                     Filter = "File XLSX|*.xlsx;*.xls;*.xlsm",
                     Title = "QuariTor - AUX SHEET",
                     Multiselect = false,
                 };
 
-                if (xlPath.ShowDialog() == DialogResult.Cancel)
+                if (fileDialog.ShowDialog() == DialogResult.Cancel)
                 {
                     // Cancelling the file dialog still commits the transaction. The title block
                     // reload, the field resets, the room cleanup and the new checklist stay in the
@@ -565,7 +565,7 @@ namespace cymeDex
                     t.Commit();
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
-                string fileName = xlPath.FileName;
+                string fileName = fileDialog.FileName;
 
 
                 // Excel runs as a separate hidden process. It is quit and its COM objects are
@@ -944,7 +944,7 @@ namespace cymeDex
                         // only if there is 3
                         if (util.getStringAtCell(53, index + 2, worksheet).Contains("3"))
                         {
-                            FlagFor3levels = true;
+                            flagForThirdBath = true;
                             if (util.getStringAtCell(60, index + 2, worksheet).Any<char>())
                             {
                                 param_fMRec1.Set(1);
@@ -1019,7 +1019,7 @@ namespace cymeDex
                 //iteration for the bathroom and shower section of line, bath or shower
 
                 // with a third bathroom the symbol shows the square variants
-                if (FlagFor3levels)
+                if (flagForThirdBath)
                 {
 
                     Autodesk.Revit.DB.Parameter param_fMedCabRecSq = fTitleBlockInst.LookupParameter("Med. Cab. Recessed Square");
@@ -1064,7 +1064,7 @@ namespace cymeDex
 
                 // The bathroom helper gets the third-bathroom flag, so its output depends on the
                 // square variants set above.
-                util.populateDataForBathroom(doc, fTitleBlockInst, FlagFor3levels);
+                util.populateDataForBathroom(doc, fTitleBlockInst, flagForThirdBath);
                 util.populateDataForKitchen(doc, fTitleBlockInst);
                 util.populateDataForGeneral(doc, fTitleBlockInst);
                 #endregion
@@ -1091,24 +1091,24 @@ namespace cymeDex
                 {
                     foreach (Viewport vp in viewport)
                     {
-                        Element hola = doc.GetElement(vp.ViewId);
+                        Element viewElement = doc.GetElement(vp.ViewId);
                         // got the elevations
 
-                        if (hola is ViewPlan)
+                        if (viewElement is ViewPlan)
                         {
-                            ViewPlan col = hola as ViewPlan;
+                            ViewPlan viewPlan = viewElement as ViewPlan;
                             // Plans are changed only when both plan templates exist. With only one
                             // of them, no plan on the sheet is touched.
-                            if (col != null && viewWalkTempFloor != null && viewWalkTempUnit != null)
+                            if (viewPlan != null && viewWalkTempFloor != null && viewWalkTempUnit != null)
                             {
                                 // validation the floor plan to get the unit floor plan or the other for area views
-                                if (col.Name.Contains("Unit Floor Plan"))
+                                if (viewPlan.Name.Contains("Unit Floor Plan"))
                                 {
-                                    col.ViewTemplateId = viewWalkTempUnit.Id;
+                                    viewPlan.ViewTemplateId = viewWalkTempUnit.Id;
                                 }
                                 else
                                 {
-                                    col.ViewTemplateId = viewWalkTempFloor.Id;
+                                    viewPlan.ViewTemplateId = viewWalkTempFloor.Id;
                                 }
 
                             }
@@ -1117,12 +1117,12 @@ namespace cymeDex
                         {
                             // Sections, which include interior elevations, get the elevation
                             // template. Other view types keep their template.
-                            if (hola is ViewSection)
+                            if (viewElement is ViewSection)
                             {
-                                ViewSection col2 = hola as ViewSection;
-                                if (col2 != null && viewWalkTemp != null)
+                                ViewSection viewSection = viewElement as ViewSection;
+                                if (viewSection != null && viewWalkTemp != null)
                                 {
-                                    col2.ViewTemplateId = viewWalkTemp.Id;
+                                    viewSection.ViewTemplateId = viewWalkTemp.Id;
                                 }
                             }
                         }

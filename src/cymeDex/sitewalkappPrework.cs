@@ -154,7 +154,7 @@ namespace cymeDex
             // "C:\B\Contents\Sources\x" becomes "C:\B\Contents\". If "Sources" is not found,
             // IndexOf returns -1 and Remove throws.
             directoryPathSite = directoryPathSite.Remove(directoryPathSite.IndexOf("Sources", "Sources".Length));
-            string sourceDir = directoryPathSite + "Utilities\\Sitewalkapp\\sitewalkappParam.txt";
+            string sharedParamFilePath = directoryPathSite + "Utilities\\Sitewalkapp\\sitewalkappParam.txt";
 
             string targetName = "elementId";
 
@@ -162,7 +162,7 @@ namespace cymeDex
 
             // This sets the application-wide shared parameter file, and it stays set for the rest
             // of the session.
-            app.SharedParametersFilename = sourceDir;
+            app.SharedParametersFilename = sharedParamFilePath;
             DefinitionFile file = app.OpenSharedParameterFile();
             // The group is looked up by the exact name "elementId". When the group is absent,
             // nothing is bound, and the lookups below find no parameter.
@@ -228,7 +228,7 @@ namespace cymeDex
                     .OfClass(typeof(Autodesk.Revit.DB.Floor))
                     .WhereElementIsNotElementType()
                     .ToList<Element>();
-            List<Element> otherElements = new FilteredElementCollector(doc)
+            List<Element> slabEdges = new FilteredElementCollector(doc)
                     .OfCategory(BuiltInCategory.OST_EdgeSlab)
                     .WhereElementIsNotElementType()
                     .ToList<Element>();
@@ -267,9 +267,9 @@ namespace cymeDex
             {
                 elIdPar = floors[0].LookupParameter("ElementId");
             }
-            else if (otherElements.Any())
+            else if (slabEdges.Any())
             {
-                elIdPar = otherElements[0].LookupParameter("ElementId");
+                elIdPar = slabEdges[0].LookupParameter("ElementId");
             }
             else if (lightingFixtures.Any())
             {
@@ -379,14 +379,14 @@ namespace cymeDex
                     }
                 }
             }
-            if (otherElements.Any())
+            if (slabEdges.Any())
             {
-                foreach (Element oe in otherElements)
+                foreach (Element se in slabEdges)
                 {
-                    Parameter p = oe.LookupParameter("ElementId");
+                    Parameter p = se.LookupParameter("ElementId");
                     if (p != null)
                     {
-                        p.Set(oe.Id.ToString());
+                        p.Set(se.Id.ToString());
                     }
                 }
             }
