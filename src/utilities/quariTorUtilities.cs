@@ -22,7 +22,7 @@ namespace utilities
         public void populateDataForGeneral(Document doc, FamilyInstance titleBlock) => sheetUtilities.populateDataForGeneral(doc, titleBlock);
         public void populateDataForKitchen(Document doc, FamilyInstance titleBlock) => sheetUtilities.populateDataForKitchen(doc, titleBlock);
         public void populateDataForBathroom(Document doc, FamilyInstance titleBlock, bool existBath3) => sheetUtilities.populateDataForBathroom(doc, titleBlock, existBath3);
-        public XYZ getCentroidFromElement(Element mirror) => sheetUtilities.getCentroidFromElement(mirror);
+        public XYZ getCentroidFromElement(Element element) => sheetUtilities.getCentroidFromElement(element);
         public XYZ getCentroidForMirror(Element mirror) => sheetUtilities.getCentroidForMirror(mirror);
 
         /// <summary>

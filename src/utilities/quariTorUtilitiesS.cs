@@ -1154,10 +1154,10 @@ namespace utilities
         /// none. Top-level solids are used when there are any. Otherwise the solids inside instance
         /// geometry are used, in model coordinates.
         /// </summary>
-        public XYZ getCentroidFromElement(Element mirror)
+        public XYZ getCentroidFromElement(Element element)
         {
             XYZ centroid = null;
-            var g = mirror.get_Geometry(new Options());
+            var g = element.get_Geometry(new Options());
             // If any top-level solid exists, instance geometry is never examined, even when every
             // top-level solid is below the volume threshold.
             if (g.Any(x => x is Solid))
